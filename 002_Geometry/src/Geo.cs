@@ -248,7 +248,7 @@ namespace Geometry
             return lines.MinIfAny(line => line.Distance(point));
         }
 
-        internal static IEnumerable<IntPoint> OrderByDistance(List<IntPoint> points, IntPoint point)
+        internal static IEnumerable<IntPoint> SortByDistance(List<IntPoint> points, IntPoint point)
         {
             return points.OrderBy(x => Distance(x, point));
         }

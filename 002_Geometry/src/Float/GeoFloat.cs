@@ -1,4 +1,5 @@
 using ClipperLib;
+using Utils;
 
 namespace Geometry.Float
 {

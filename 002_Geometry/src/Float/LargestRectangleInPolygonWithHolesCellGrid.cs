@@ -44,8 +44,8 @@ namespace Geometry.Float
             //Detect Edge cells.
             foreach (var line in lines)
             {
-                var xD = line.XDomain();
-                var yD = line.YDomain();
+                var xD = line.DomainX();
+                var yD = line.DomainY();
 
                 // Every line endpoint is a vertex, so the nearest index is its exact grid line.
                 int xMin = Common.IndexNearest(xCellValues, xD.Min);
@@ -62,7 +62,7 @@ namespace Geometry.Float
                         // A cell counts as an edge cell only when a boundary overlaps it over a
                         // length above tolerance; a boundary that just touches a corner does not
                         // fill it.
-                        bool intersects = allLines.Any((a) => polygonToCheck.Intersection(a).Sum(a => a.Length()) > GeoFloat.tolerance);
+                        bool intersects = allLines.Any((a) => polygonToCheck.GetClosestSegments(a).Sum(a => a.Length()) > GeoFloat.tolerance);
 
                         if (intersects)
                         {

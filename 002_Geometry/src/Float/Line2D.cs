@@ -220,7 +220,7 @@ namespace Geometry.Float
             return Math.Min(d1, d2);
         }
 
-        internal IEnumerable<Point2D> IntersectionPoints(Line2D a)
+        internal IEnumerable<Point2D> Intersects(Line2D a)
         {
             var a1 = Points[0];
             var a2 = Points[1];
@@ -256,6 +256,11 @@ namespace Geometry.Float
         {
             return Utils.Common.AlmostEqualsZero(DeltaX(), tolerance) ||
                    Utils.Common.AlmostEqualsZero(DeltaY(), tolerance);
+        }
+
+        public bool IsPoint(double tolerance)
+        {
+            return Length() < tolerance;
         }
 
         internal Domain1D DomainXX()

@@ -43,7 +43,7 @@ public class Polygon2DWithHoles
     /// Clips poly against the outer ring, then cuts the holes out of each clipped piece in integer
     /// space.
     /// </summary>
-    internal IEnumerable<Polygon2D> Intersects(Polygon2D poly)
+    internal IEnumerable<Polygon2D> Intersection(Polygon2D poly)
     {
         var intersectingPolygons = Polygon.Intersection(poly);
         var holesClipperPolygons = Holes.Select(a => a.ToPFPolygon());
