@@ -31,7 +31,7 @@ internal class PlanCreator
         // An unknown country string leaves the enum at its default value instead of failing.
         Enum.TryParse(metaDict["country"], out Country country);
         // A missing or non-numeric year becomes 0.
-        _ = int.TryParse(metaDict.GetValueOrDefault("year"), out int year);
+        _ = int.TryParse(metaDict.TryGetValue("year", out var yearText) ? yearText : null, out int year);
         var cityString = metaDict["city"];
         var project = metaDict["project"];
 

@@ -38,7 +38,7 @@ internal static class Utils
     /// Checks if the name is a block defined by PlanFinder.
     /// </summary>
     /// <param name="name">Name of the block instance.</param>
-    internal static bool PlanFinderBlockName(string? name)
+    internal static bool PlanFinderBlockName(this string? name)
     {
         // Accepts names of the form PF_<FurnitureType>_2D or PF_<FurnitureType>_3D. For example,
         // "PF_Closet_2D" yields true, while "PF_Closet" or "PF_My_Closet_2D" yields false.

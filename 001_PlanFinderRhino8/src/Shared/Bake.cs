@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using Yolo.Entities;
 using Yolo.Furnishing;
-using Yolo.Settings.CustomSettingsPresenter;
+using static Yolo.Settings.CustomSettingsPresenter;
 using Rhino.DocObjects;
 using System.Linq;
 using Rhino.DocObjects.Tables;

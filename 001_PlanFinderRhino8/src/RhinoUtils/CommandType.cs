@@ -1,0 +1,4 @@
+namespace RhinoUtils
+{
+    public enum CommandType { Rectangular, Concave, ParametricPlan, DWG, GenerateNetwork }
+}
