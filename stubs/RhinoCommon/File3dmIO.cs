@@ -69,7 +69,10 @@ namespace Rhino
             foreach (var obj in doc.Objects)
             {
                 var geometry = ToFile(obj.Geometry, definitions);
-                if (geometry != null)
+                if (obj.Geometry is TextEntity text)
+                    file.Objects.AddText(text.PlainText, new R.Geometry.Plane(ToFile(text.Plane.Origin), R.Geometry.Vector3d.ZAxis), text.TextHeight,
+                        "Arial", false, false, Attributes(obj.Attributes));
+                else if (geometry != null)
                     file.Objects.Add(geometry, Attributes(obj.Attributes));
             }
             File.WriteAllBytes(path, file.ToByteArray());
@@ -97,7 +100,6 @@ namespace Rhino
             NurbsCurve circle => new R.Geometry.ArcCurve(new R.Geometry.Circle(ToFile(circle.Circle.Center), circle.Circle.Radius)),
             Curve curve => new R.Geometry.PolylineCurve(curve.points.Select(ToFile)),
             Geometry.Point point => new R.Geometry.Point(ToFile(point.Location)),
-            TextEntity text => ToFile(text),
             InstanceReferenceGeometry reference when definitions.ContainsKey(reference.ParentIdefId) =>
                 new R.Geometry.InstanceReferenceGeometry(definitions[reference.ParentIdefId], ToFile(reference.Xform)),
             Mesh mesh => ToFile(mesh),
@@ -137,14 +139,6 @@ namespace Rhino
                 if (f.Length == 4) result.Faces.AddFace(f[0], f[1], f[2], f[3]);
                 else result.Faces.AddFace(f[0], f[1], f[2]);
             return result;
-        }
-
-        static R.Geometry.TextEntity ToFile(TextEntity text)
-        {
-            var plane = new R.Geometry.Plane(ToFile(text.Plane.Origin), R.Geometry.Vector3d.ZAxis);
-            var entity = R.Geometry.TextEntity.Create(text.PlainText, plane, new R.DocObjects.DimensionStyle(), false, 0, 0);
-            entity.TextHeight = text.TextHeight;
-            return entity;
         }
 
         static Point3d FromFile(R.Geometry.Point3d p) => new(p.X, p.Y, p.Z);
