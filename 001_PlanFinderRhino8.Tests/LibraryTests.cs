@@ -46,10 +46,12 @@ public class LibraryTests
         var broken = Plan("C");
         broken.Objects.Delete(broken.Objects.FindByLayer("Door").Select(o => o.Id).ToList(), true);
         broken.Save(Path.Combine(folder, "c.3dm"));
+        File.WriteAllText(Path.Combine(folder, "d.3dm"), "not a drawing");
 
         var output = Host.Run($"PFCreateLibrary\n{folder}\n");
 
         Assert.Contains("Couldn't validate the plan in the following file " + Path.Combine(folder, "c.3dm"), output);
+        Assert.Contains("Couldn't import the following file " + Path.Combine(folder, "d.3dm"), output);
         Assert.Contains("Successfully created the library", output);
         var library = JObject.Parse(File.ReadAllText(Path.Combine(folder, "Library", "library.json")));
         Assert.Equal(["A", "B"], library["Plans"].Select(p => (string)p["Meta"]["Name"]).OrderBy(n => n));

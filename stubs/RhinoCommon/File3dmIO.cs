@@ -11,7 +11,7 @@ namespace Rhino
     {
         internal static void Read(RhinoDoc doc, string path, bool takeUnits)
         {
-            var file = R.FileIO.File3dm.FromByteArray(File.ReadAllBytes(path));
+            var file = R.FileIO.File3dm.FromByteArray(File.ReadAllBytes(path)) ?? throw new IOException($"{path} is not a .3dm file");
             if (takeUnits)
                 doc.ModelUnitSystem = (UnitSystem)(int)file.Settings.ModelUnitSystem;
             var layers = new Dictionary<int, int>();
