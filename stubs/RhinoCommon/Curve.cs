@@ -111,12 +111,12 @@ namespace Rhino.Geometry
         }
 
         /// <summary>
-        /// A positive distance moves the curve to its left (seen from +Z); corners stay sharp.
+        /// A positive distance moves the curve to its right (seen from +Z); corners stay sharp.
         /// </summary>
         public Curve[] Offset(Plane plane, double distance, double tolerance, CurveOffsetCornerStyle cornerStyle)
         {
             var segments = Segments().Where(s => s.Item1.DistanceTo(s.Item2) > ClosedTolerance)
-                .Select(s => (s.Item1 + (s.Item2 - s.Item1).LeftUnit() * distance, s.Item2 + (s.Item2 - s.Item1).LeftUnit() * distance)).ToList();
+                .Select(s => (s.Item1 + (s.Item2 - s.Item1).RightUnit() * distance, s.Item2 + (s.Item2 - s.Item1).RightUnit() * distance)).ToList();
             if (segments.Count == 0)
                 return [];
             var result = new List<Point3d> { segments[0].Item1 };

@@ -39,9 +39,9 @@ namespace Rhino.Geometry
         public static Vector3d operator +(Vector3d a, Vector3d b) => new(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 
         /// <summary>
-        /// The vector turned a quarter counter-clockwise about Z and scaled to length 1.
+        /// The vector turned a quarter clockwise about Z and scaled to length 1.
         /// </summary>
-        internal Vector3d LeftUnit() => new Vector3d(-Y, X, 0) * (1 / Length);
+        internal Vector3d RightUnit() => new Vector3d(Y, -X, 0) * (1 / Length);
     }
 
     public struct BoundingBox(Point3d min, Point3d max)

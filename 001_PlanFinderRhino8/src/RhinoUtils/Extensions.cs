@@ -43,7 +43,7 @@ namespace RhinoUtils
         }
 
         /// <summary>
-        /// The closed strip between the curve and its offset by the depth, to the curve's left.
+        /// The closed strip between the curve and its offset by the depth, to the curve's right.
         /// </summary>
         public static Curve ThickenNonClosedCurveByOffset(this Curve curve, double depth)
         {

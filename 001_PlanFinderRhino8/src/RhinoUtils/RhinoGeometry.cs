@@ -18,7 +18,7 @@ namespace RhinoUtils
 
         /// <summary>
         /// Splits the segments of the curves where cutter segments lie on them: Item1 holds the
-        /// pieces no cutter covers, Item2 the covered ones.
+        /// pieces no cutter covers, joined again, Item2 the covered pieces one by one.
         /// </summary>
         public static Tuple<IEnumerable<Curve>, IEnumerable<Curve>> SegmentBasedDifference(IEnumerable<Curve> curves, IEnumerable<Curve> cutters)
         {
@@ -50,7 +50,7 @@ namespace RhinoUtils
                 if ((1 - at) * length > tolerance)
                     left.Add(new LineCurve(At(a, b, at), b));
             }
-            return Tuple.Create<IEnumerable<Curve>, IEnumerable<Curve>>(left, covered);
+            return Tuple.Create<IEnumerable<Curve>, IEnumerable<Curve>>(Curve.JoinCurves(left), covered);
         }
 
         static Point3d At(Point3d a, Point3d b, double t) => a + (b - a) * t;
