@@ -12,15 +12,15 @@ using static Drawings;
 /// </summary>
 public class InputTests
 {
-    static RhinoDoc Doc(params (string name, GeometryBase geometry, string layer)[] objects)
+    internal static RhinoDoc Doc(params (string name, GeometryBase geometry, string layer)[] objects)
     {
-        var doc = New(["PF_Walls"]);
+        var doc = New(objects.Where(o => o.layer != null).Select(o => o.layer).Distinct());
         foreach (var (name, geometry, layer) in objects)
             doc.Objects.Add(geometry, doc.On(layer ?? "Default", name));
         return RhinoDoc.ActiveDoc = doc;
     }
 
-    static string Type(string lines, Func<bool> action, out bool ok)
+    internal static string Type(string lines, Func<bool> action, out bool ok)
     {
         var output = new StringWriter();
         var (stdin, stdout) = (Console.In, Console.Out);

@@ -1,9 +1,11 @@
-// Stand-in for the plan window (WPF does not run here and is not rebuilt): it shows nothing and
-// asks for no repick; its model makes a plan plainly from the input it was given.
+// Stand-in for the plan window (WPF does not run here and is not rebuilt): it shows nothing, asks
+// for no repick and bakes; its model makes a plan plainly from the input it was given.
 using Geometry;
 using Geometry.Float;
 using RhinoUtils;
+using Yolo;
 using Yolo.Entities;
+using Yolo.Furnishing;
 
 namespace WPF
 {
@@ -12,7 +14,9 @@ namespace WPF
         public WindowRhino(PFPolygon boundary, List<PFPolyline> internalWalls, List<PFPolyline> facades, List<PFPoint> entrancePoints,
             List<PFPolyline> entranceLines, CommandType commandType, string assetsPath, Polygon2D polygon)
         {
-            Model = new WindowModel { PlanModel = new PlanModel() };
+            Model = new WindowModel { PlanModel = new PlanModel(boundary, internalWalls, facades, entrancePoints, entranceLines) };
+            if (entrancePoints.Count == 0 && entranceLines.Count == 0)
+                ErrorMessages.Add("No entrance was given.");
         }
 
         public WindowModel Model { get; }
@@ -27,8 +31,21 @@ namespace WPF
         public PlanModel PlanModel { get; set; }
     }
 
-    public class PlanModel
+    /// <summary>
+    /// The plan of the input, in plan units: the boundary as outline, the internal walls, a window
+    /// on each facade, the entrance door at the entrance point (or the middle of the first entrance
+    /// line) facing inwards, and the rooms that the walls make, without furniture.
+    /// </summary>
+    public class PlanModel(PFPolygon boundary, List<PFPolyline> internalWalls, List<PFPolyline> facades, List<PFPoint> entrancePoints, List<PFPolyline> entranceLines)
     {
-        public Plan GetRotatedPlan() => new();
+        public Plan GetRotatedPlan()
+        {
+            var outline = boundary.DeepCopy();
+            outline.MakeCCW();
+            var entrance = entrancePoints.Select(p => p.ToIntPoint()).Concat(entranceLines.Select(l => l.PointOnRelativeLength(0.5))).First();
+            var door = new FurniturePoint(new PFPoint(entrance), FurnitureType.DoorEntrance, false, outline.FindRotationPerpVector(entrance));
+            var rooms = new SemanticInput(outline, internalWalls).Rooms.Select((r, i) => new Room($"Room {i + 1}", r, [new FurnitureSet([], [], [])]));
+            return new Plan(outline, rooms.ToList(), door, [], facades, internalWalls);
+        }
     }
 }

@@ -84,6 +84,12 @@ namespace Rhino.Geometry
 
         public override BoundingBox GetBoundingBox(bool accurate) => new(points);
 
+        internal override void Apply(Transform xform)
+        {
+            for (var i = 0; i < points.Count; i++)
+                points[i] = xform * points[i];
+        }
+
         public Curve[] DuplicateSegments() => Segments().Select(s => (Curve)new LineCurve(s.Item1, s.Item2)).ToArray();
 
         public virtual Curve DuplicateCurve() => new PolylineCurve(points);
@@ -239,7 +245,7 @@ namespace Rhino.Geometry
     /// </summary>
     public class NurbsCurve : Curve
     {
-        readonly Circle circle;
+        Circle circle;
 
         internal NurbsCurve(Circle circle)
             : base(Enumerable.Range(0, 65).Select(i => OnCircle(circle, i * Math.PI / 32)))
@@ -269,6 +275,12 @@ namespace Rhino.Geometry
         }
 
         public override Curve DuplicateCurve() => new NurbsCurve(circle);
+
+        internal override void Apply(Transform xform)
+        {
+            base.Apply(xform);
+            circle = new Circle(xform * circle.Center, (xform * new Point3d(circle.Radius, 0, 0)).DistanceTo(xform * Point3d.Origin));
+        }
 
         static Point3d OnCircle(Circle circle, double t) =>
             circle.Center + new Vector3d(Math.Cos(t), Math.Sin(t), 0) * circle.Radius;

@@ -69,7 +69,10 @@ namespace Rhino
             foreach (var obj in doc.Objects)
             {
                 var geometry = ToFile(obj.Geometry, definitions);
-                if (obj.Geometry is TextEntity text)
+                if (obj.Geometry is Hatch hatch)
+                    file.Objects.AddHatch(R.Geometry.Hatch.Create(R.Geometry.Plane.WorldXY, (R.Geometry.Curve)ToFile(hatch.Boundary, definitions), [], 0, 0, 1),
+                        Attributes(obj.Attributes));
+                else if (obj.Geometry is TextEntity text)
                     file.Objects.AddText(text.PlainText, new R.Geometry.Plane(ToFile(text.Plane.Origin), R.Geometry.Vector3d.ZAxis), text.TextHeight,
                         "Arial", false, false, Attributes(obj.Attributes));
                 else if (geometry != null)
@@ -91,6 +94,7 @@ namespace Rhino
                 new InstanceReferenceGeometry(definitions[reference.ParentIdefId], FromFile(reference.Xform)),
             R.Geometry.Mesh mesh => FromFile(mesh),
             R.Geometry.Extrusion extrusion => Extrusion.Create(FromFile(extrusion.Profile3d(0, 0)), extrusion.PathStart.DistanceTo(extrusion.PathEnd), true),
+            R.Geometry.Hatch hatch => Hatch.Create(FromFile(hatch.Get3dCurves(true)[0]), 0, 0, 1, 0)[0],
             R.Geometry.Brep brep => new Brep { Edges = brep.Edges.Select(e => FromFile(e)).ToList(), Source = brep },
             _ => null
         };

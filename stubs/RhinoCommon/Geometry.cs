@@ -137,6 +137,12 @@ namespace Rhino.Geometry
             return Translation(rotationCenter - Point3d.Origin) * rotation * Translation(Point3d.Origin - rotationCenter);
         }
 
+        public static Transform Scale(Point3d anchor, double scaleFactor)
+        {
+            var scale = new Transform { M00 = scaleFactor, M11 = scaleFactor, M22 = scaleFactor };
+            return Translation(anchor - Point3d.Origin) * scale * Translation(Point3d.Origin - anchor);
+        }
+
         public static Transform Mirror(Point3d pointOnMirrorPlane, Vector3d normalToMirrorPlane)
         {
             var n = normalToMirrorPlane * (1 / normalToMirrorPlane.Length);
@@ -176,6 +182,14 @@ namespace Rhino.Geometry
         public abstract ObjectType ObjectType { get; }
 
         public abstract BoundingBox GetBoundingBox(bool accurate);
+
+        public bool Transform(Transform xform)
+        {
+            Apply(xform);
+            return true;
+        }
+
+        internal abstract void Apply(Transform xform);
     }
 
     public class Point(Point3d location) : GeometryBase
@@ -185,6 +199,8 @@ namespace Rhino.Geometry
         public override ObjectType ObjectType => ObjectType.Point;
 
         public override BoundingBox GetBoundingBox(bool accurate) => new(Location, Location);
+
+        internal override void Apply(Transform xform) => Location = xform * Location;
     }
 
     /// <summary>
@@ -199,6 +215,8 @@ namespace Rhino.Geometry
         public override ObjectType ObjectType => ObjectType.Annotation;
 
         public override BoundingBox GetBoundingBox(bool accurate) => new(Plane.Origin, Plane.Origin);
+
+        internal override void Apply(Transform xform) => Plane = new Plane(xform * Plane.Origin, Plane.XAxis, Plane.YAxis);
     }
 
     public class InstanceReferenceGeometry(Guid instanceDefinitionId, Transform transform) : GeometryBase
@@ -206,7 +224,7 @@ namespace Rhino.Geometry
         internal InstanceDefinition Definition;
 
         public Guid ParentIdefId { get; } = instanceDefinitionId;
-        public Transform Xform { get; } = transform;
+        public Transform Xform { get; private set; } = transform;
 
         public override ObjectType ObjectType => ObjectType.InstanceReference;
 
@@ -219,6 +237,8 @@ namespace Rhino.Geometry
             var box = new BoundingBox((Definition?.GetObjects() ?? []).SelectMany(o => o.Geometry.GetBoundingBox(accurate).Corners()));
             return box.IsValid ? new BoundingBox(box.Corners().Select(c => Xform * c)) : new(Xform * Point3d.Origin, Xform * Point3d.Origin);
         }
+
+        internal override void Apply(Transform xform) => Xform = xform * Xform;
     }
 
     public class Polyline : List<Point3d>
@@ -240,6 +260,12 @@ namespace Rhino.Geometry
         public override ObjectType ObjectType => ObjectType.Mesh;
 
         public override BoundingBox GetBoundingBox(bool accurate) => new(Vertices);
+
+        internal override void Apply(Transform xform)
+        {
+            for (var i = 0; i < Vertices.Count; i++)
+                Vertices[i] = xform * Vertices[i];
+        }
 
         /// <summary>
         /// The outlines of the faces seen along Z: the boundary of their union, as closed polylines.
@@ -285,6 +311,12 @@ namespace Rhino.Geometry
 
         public override BoundingBox GetBoundingBox(bool accurate) => ToBrep().GetBoundingBox(accurate);
 
+        internal override void Apply(Transform xform)
+        {
+            Height = (xform * new Point3d(0, 0, Height)).DistanceTo(xform * Point3d.Origin);
+            Profile.Apply(xform);
+        }
+
         /// <summary>
         /// Its edges: the profile at the bottom and at the top, and a vertical edge at each vertex.
         /// </summary>
@@ -312,5 +344,24 @@ namespace Rhino.Geometry
             Edges.Aggregate(BoundingBox.Empty, (box, e) => BoundingBox.Union(box, e.GetBoundingBox(accurate)));
 
         public Curve[] DuplicateEdgeCurves() => Edges.ToArray();
+
+        internal override void Apply(Transform xform) => Edges.ForEach(e => e.Apply(xform));
+    }
+
+    /// <summary>
+    /// A region filled with a pattern, held by its outer boundary.
+    /// </summary>
+    public class Hatch : GeometryBase
+    {
+        internal Curve Boundary;
+
+        public override ObjectType ObjectType => ObjectType.Hatch;
+
+        public static Hatch[] Create(Curve curve, int hatchPatternIndex, double rotationRadians, double scale, double tolerance) =>
+            curve.IsClosed ? [new Hatch { Boundary = curve }] : [];
+
+        public override BoundingBox GetBoundingBox(bool accurate) => Boundary.GetBoundingBox(accurate);
+
+        internal override void Apply(Transform xform) => Boundary.Apply(xform);
     }
 }

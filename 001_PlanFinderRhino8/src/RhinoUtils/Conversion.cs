@@ -6,6 +6,7 @@ using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Utils;
+using Yolo.Furnishing;
 using Yolo.Furnishing.Entities.Block;
 using Yolo.PlanLibrary;
 
@@ -57,6 +58,24 @@ namespace RhinoUtils
             var rotation = reflection ? Math.Atan2(-x.M10, -x.M00) : Math.Atan2(x.M10, x.M00);
             return new BlockInstance(identifier, new Geometry.Transform(reflection, rotation, PointToIntPoint(instance.InsertionPoint)));
         }
+
+        /// <summary>
+        /// A polygon as a closed polyline curve, any other shape as an open one.
+        /// </summary>
+        public Curve MultiPointToCurve(PFMultiPoint multiPoint)
+        {
+            var points = multiPoint.Points.Select(IntPointToPoint);
+            return new PolylineCurve(multiPoint is PFPolygon ? points.Append(IntPointToPoint(multiPoint.Points[0])) : points);
+        }
+
+        /// <summary>
+        /// The placement of a block: mirrored in X, turned, then moved to the point, as the plan's
+        /// transforms are applied.
+        /// </summary>
+        public Rhino.Geometry.Transform FurniturePointToTransform(FurniturePoint point) =>
+            Rhino.Geometry.Transform.Translation(IntPointToPoint(point.Point.ToIntPoint()) - Point3d.Origin)
+            * Rhino.Geometry.Transform.Rotation(point.Rotation, Point3d.Origin)
+            * (point.Reflection ? Rhino.Geometry.Transform.Mirror(Point3d.Origin, new Vector3d(1, 0, 0)) : Rhino.Geometry.Transform.Identity);
 
         public TextLabel TextObjectToTextLabel(TextObject textObject) =>
             new(textObject.TextGeometry.PlainText, new PFPoint(PointToIntPoint(textObject.TextGeometry.Plane.Origin)));
