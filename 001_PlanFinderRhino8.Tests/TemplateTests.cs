@@ -1,4 +1,5 @@
 using Rhino;
+using Rhino.DocObjects;
 using Rhino.Geometry;
 using Xunit;
 using static Drawings;
@@ -14,15 +15,9 @@ public class TemplateTests
     /// </summary>
     static RhinoDoc Template(Action<RhinoDoc> change = null)
     {
-        var doc = New(PlanLayers.Concat(OutputLayers));
-        doc.Add("Frame", Rectangle(-1, -1, 11, 9));
-        doc.Add("Exterior", Rectangle(0, 0, 10, 8));
-        doc.Add("Interior", Polyline(6, 0, 6, 8));
-        doc.Add("Window", Polyline(2, 0, 4, 0));
-        doc.Add("Kitchen", Polyline(0, 5, 0, 7));
-        doc.Add("Closet", Polyline(7, 8, 9, 8));
-        doc.Place("Door", "PF_DoorEntrance_2D", 8, 0);
-        doc.Place("Door", "PF_Door_2D", 6, 4, 90);
+        var doc = LibraryTests.Plan("T");
+        foreach (var layer in OutputLayers)
+            doc.Layers.Add(new Layer { Name = layer });
         change?.Invoke(doc);
         return doc;
     }
