@@ -232,12 +232,7 @@ namespace Rhino.Geometry
 
     public class PolylineCurve(IEnumerable<Point3d> points) : Curve(points);
 
-    public class LineCurve : Curve
-    {
-        public LineCurve(Point3d from, Point3d to) : base([from, to]) { }
-
-        public LineCurve(Line line) : this(line.From, line.To) { }
-    }
+    public class LineCurve(Point3d from, Point3d to) : Curve([from, to]);
 
     /// <summary>
     /// Only circles are made here; the parameter is the angle. Its points approximate it for the

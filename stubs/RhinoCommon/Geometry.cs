@@ -1,6 +1,5 @@
 // Plain stand-in for Rhino 8's RhinoCommon (not the real program): points, vectors, boxes, planes,
 // transforms and the non-curve geometry, computed for real in the XY plane where shapes are concerned.
-using System.Globalization;
 using Rhino.DocObjects;
 
 namespace Rhino.Geometry
@@ -20,8 +19,6 @@ namespace Rhino.Geometry
         public static Point3d operator +(Point3d a, Vector3d b) => new(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 
         public static Point3d operator -(Point3d a, Vector3d b) => new(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
     }
 
     public struct Vector3d(double x, double y, double z)
@@ -29,8 +26,6 @@ namespace Rhino.Geometry
         public double X { get; set; } = x;
         public double Y { get; set; } = y;
         public double Z { get; set; } = z;
-
-        public static Vector3d ZAxis => new(0, 0, 1);
 
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
 
@@ -243,8 +238,6 @@ namespace Rhino.Geometry
 
     public class Polyline : List<Point3d>
     {
-        public Polyline() { }
-
         public Polyline(IEnumerable<Point3d> points) : base(points) { }
 
         public bool IsClosed => Count > 3 && this[0].DistanceTo(this[Count - 1]) <= Curve.ClosedTolerance;

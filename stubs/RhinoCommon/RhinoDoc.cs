@@ -97,21 +97,17 @@ namespace Rhino.DocObjects
             copy.groups = [.. groups];
             return copy;
         }
-
-        public int[] GetGroupList() => groups.ToArray();
     }
 
     public class RhinoObject
     {
-        internal RhinoObject(RhinoDoc doc, GeometryBase geometry, ObjectAttributes attributes)
+        internal RhinoObject(GeometryBase geometry, ObjectAttributes attributes)
         {
-            Document = doc;
             Geometry = geometry;
             Attributes = attributes;
         }
 
         public Guid Id { get; internal set; } = Guid.NewGuid();
-        public RhinoDoc Document { get; }
         public GeometryBase Geometry { get; }
         public ObjectAttributes Attributes { get; }
         public ObjectType ObjectType => Geometry.ObjectType;
@@ -119,7 +115,7 @@ namespace Rhino.DocObjects
 
     public class InstanceObject : RhinoObject
     {
-        internal InstanceObject(RhinoDoc doc, InstanceReferenceGeometry geometry, ObjectAttributes attributes) : base(doc, geometry, attributes)
+        internal InstanceObject(RhinoDoc doc, InstanceReferenceGeometry geometry, ObjectAttributes attributes) : base(geometry, attributes)
         {
             geometry.Definition = doc.InstanceDefinitions.FindId(geometry.ParentIdefId);
         }
@@ -129,7 +125,7 @@ namespace Rhino.DocObjects
         public Point3d InsertionPoint => InstanceXform * Point3d.Origin;
     }
 
-    public class TextObject(RhinoDoc doc, TextEntity geometry, ObjectAttributes attributes) : RhinoObject(doc, geometry, attributes)
+    public class TextObject(TextEntity geometry, ObjectAttributes attributes) : RhinoObject(geometry, attributes)
     {
         public TextEntity TextGeometry => (TextEntity)Geometry;
     }
@@ -168,8 +164,6 @@ namespace Rhino.DocObjects
     {
         public RhinoObject Object() => rhinoObject;
 
-        public GeometryBase Geometry() => rhinoObject.Geometry;
-
         public Curve Curve() => rhinoObject.Geometry as Curve;
 
         public Geometry.Point Point() => rhinoObject.Geometry as Geometry.Point;
@@ -190,8 +184,6 @@ namespace Rhino.DocObjects.Tables
             objects.Add(obj);
             return obj.Id;
         }
-
-        public Guid Add(GeometryBase geometry) => Add(geometry, null);
 
         public Guid AddCurve(Curve curve, ObjectAttributes attributes) => Add(curve, attributes);
 
@@ -223,9 +215,9 @@ namespace Rhino.DocObjects.Tables
 
         internal static RhinoObject Create(RhinoDoc doc, GeometryBase geometry, ObjectAttributes attributes) => geometry switch
         {
-            TextEntity text => new TextObject(doc, text, attributes),
+            TextEntity text => new TextObject(text, attributes),
             InstanceReferenceGeometry reference => new InstanceObject(doc, reference, attributes),
-            _ => new RhinoObject(doc, geometry, attributes)
+            _ => new RhinoObject(geometry, attributes)
         };
 
         public IEnumerator<RhinoObject> GetEnumerator() => objects.GetEnumerator();
@@ -236,8 +228,6 @@ namespace Rhino.DocObjects.Tables
     public class LayerTable : IEnumerable<Layer>
     {
         readonly List<Layer> layers = [];
-
-        public int Count => layers.Count;
 
         public Layer this[int index] => layers[index];
 
