@@ -27,7 +27,7 @@ public class BakeTests
         var doc = InputTests.Doc(("boundary", Rectangle(0, 0, 10, 8), null), ("wall", Polyline(6, 0, 6, 8), null));
         doc.Block("Sofa", Rectangle(-1, -0.4, 1, 0.4));
         var user = new InputUser(true, UnitSystem.Meters);
-        InputTests.Type("boundary\n4\nwall\n8,-1\n", () => new Input(user).FetchInput(CommandType.Rectangular), out _);
+        Host.Type("boundary\n4\nwall\n8,-1\n", () => new Input(user).FetchInput(CommandType.Rectangular), out _);
         var input = new ConvertInput(user, UnitSystem.Meters);
         var window = new WindowRhino(input.Boundary, input.InternalWalls, input.Facades, input.EntrancePoints, input.EntranceLines,
             CommandType.Rectangular, PluginUtils.Utilities.GetAssetsPath(), input.Conversion.CurveToPolygon2D(user.Boundary));
@@ -116,18 +116,12 @@ public class BakeTests
     {
         var (plan, conversion, doc) = PlanFromPicks();
         plan.Rooms[0].FurnitureSets[0].Points.Add(new FurniturePoint(new PFPoint(1000, 1000), FurnitureType.KitchenUnit600, false, 0));
-        var output = new StringWriter();
-        var stdout = Console.Out;
-        Console.SetOut(output);
-        try
+        var output = Host.Type("", () =>
         {
             PlanFinderRhino8.Shared.Bake.Run(plan, conversion, doc, false);
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        Assert.Contains("[PlanFinder Warning] Could not add the following block: KitchenUnit600 in 2D.", output.ToString());
+            return true;
+        }, out _);
+        Assert.Contains("[PlanFinder Warning] Could not add the following block: KitchenUnit600 in 2D.", output);
         Assert.Equal(["PF_DoorEntrance_2D", "Sofa"], doc.Objects.OfType<InstanceObject>().Select(Name).OrderBy(n => n));
     }
 }

@@ -20,24 +20,6 @@ public class InputTests
         return RhinoDoc.ActiveDoc = doc;
     }
 
-    internal static string Type(string lines, Func<bool> action, out bool ok)
-    {
-        var output = new StringWriter();
-        var (stdin, stdout) = (Console.In, Console.Out);
-        Console.SetIn(new StringReader(lines));
-        Console.SetOut(output);
-        try
-        {
-            ok = action();
-        }
-        finally
-        {
-            Console.SetIn(stdin);
-            Console.SetOut(stdout);
-        }
-        return output.ToString();
-    }
-
     static string Points(Geometry.PFMultiPoint multiPoint) => string.Join(" ", multiPoint.Points.Select(p => $"{p.X},{p.Y}"));
 
     [Fact]
@@ -47,7 +29,7 @@ public class InputTests
         var doc = Doc(("boundary", Rectangle(0, 0, 10, 8), null), ("wall", Polyline(6, 0, 6, 8), null),
             ("slant", Polyline(1, 1, 3, 2), null), ("edge", Polyline(2, 8, 5, 8), null));
         var user = new InputUser(true, UnitSystem.Meters);
-        var output = Type("boundary\n4 6\nwall slant edge\n8,-1\n", () => new Input(user).FetchInput(CommandType.Rectangular), out var ok);
+        var output = Host.Type("boundary\n4 6\nwall slant edge\n8,-1\n", () => new Input(user).FetchInput(CommandType.Rectangular), out var ok);
 
         Assert.True(ok);
         Assert.Contains("Didn't add internal wall because it wasn't axis aligned", output);
@@ -66,7 +48,7 @@ public class InputTests
     {
         Doc(("boundary", Polyline(0, 0, 8, 0, 8, 4, 5, 4, 5, 7, 0, 7, 0, 0), null));
         var user = new InputUser(false, UnitSystem.Meters);
-        var output = Type("boundary\n1 3\n-1,3\n", () => new Input(user).FetchInput(CommandType.Concave), out var ok);
+        var output = Host.Type("boundary\n1 3\n-1,3\n", () => new Input(user).FetchInput(CommandType.Concave), out var ok);
 
         Assert.True(ok);
         Assert.DoesNotContain("internal walls", output);
@@ -80,14 +62,14 @@ public class InputTests
     {
         Doc(("boundary", Rectangle(0, 0, 10, 8), null), ("door", new Point(new Point3d(3, -0.5, 0)), null));
         var user = new InputUser(false, UnitSystem.Meters);
-        Type("boundary\n2\n", () => new Input(user).FetchInput(CommandType.ParametricPlan), out var ok);
+        Host.Type("boundary\n2\n", () => new Input(user).FetchInput(CommandType.ParametricPlan), out var ok);
         Assert.True(ok);
         Assert.Equal(["0,0 10000,0"], new ConvertInput(user, UnitSystem.Meters).EntranceLines.Select(Points));
 
         // A circle is taken with straight edges; the point object is projected onto it.
         Doc(("boundary", new Circle(new Point3d(0, 0, 0), 3).ToNurbsCurve(), null), ("door", new Point(new Point3d(4, 0, 0)), null));
         user = new InputUser(false, UnitSystem.Meters);
-        Type("boundary\ndoor\n", () => new Input(user).FetchInput(CommandType.ParametricPlan), out ok);
+        Host.Type("boundary\ndoor\n", () => new Input(user).FetchInput(CommandType.ParametricPlan), out ok);
         Assert.True(ok && user.Boundary.IsPolyline() && user.EntrancePointSet);
         var input = new ConvertInput(user, UnitSystem.Meters);
         Assert.Equal([(3000L, 0L)], input.EntrancePoints.Select(p => (p.X, p.Y)));
@@ -99,7 +81,7 @@ public class InputTests
     {
         var doc = Doc(("boundary", Rectangle(0, 0, 10, 8), null));
         var user = new InputUser(true, UnitSystem.Meters);
-        Type("boundary\n\n", () => new Input(user).FetchInput(CommandType.Rectangular), out var ok);
+        Host.Type("boundary\n\n", () => new Input(user).FetchInput(CommandType.Rectangular), out var ok);
         Assert.False(ok);
         Assert.NotNull(user.Boundary);
         Assert.Empty(user.Facades);
@@ -119,7 +101,7 @@ public class InputTests
     public void InvalidBoundaryStopsTheCommand(CommandType commandType, Curve boundary, string message)
     {
         Doc(("boundary", boundary, null));
-        var output = Type("boundary\n", () => new Input(new InputUser(commandType == CommandType.Rectangular, UnitSystem.Meters)).FetchInput(commandType), out var ok);
+        var output = Host.Type("boundary\n", () => new Input(new InputUser(commandType == CommandType.Rectangular, UnitSystem.Meters)).FetchInput(commandType), out var ok);
         Assert.False(ok);
         Assert.Contains(message, output);
     }
@@ -128,11 +110,11 @@ public class InputTests
     public void ConcaveBoundaryMayNotHoldABakedPlan()
     {
         Doc(("boundary", Rectangle(0, 0, 10, 8), null), ("baked", Rectangle(1, 1, 2, 2), "PF_Walls"));
-        var output = Type("boundary\n", () => new Input(new InputUser(false, UnitSystem.Meters)).FetchInput(CommandType.Concave), out var ok);
+        var output = Host.Type("boundary\n", () => new Input(new InputUser(false, UnitSystem.Meters)).FetchInput(CommandType.Concave), out var ok);
         Assert.False(ok);
         Assert.Contains("The boundary already holds a plan", output);
         // Other commands do not look at the layers.
-        Type("boundary\n2\n", () => new Input(new InputUser(false, UnitSystem.Meters)).FetchInput(CommandType.ParametricPlan), out ok);
+        Host.Type("boundary\n2\n", () => new Input(new InputUser(false, UnitSystem.Meters)).FetchInput(CommandType.ParametricPlan), out ok);
         Assert.True(ok);
     }
 
@@ -142,17 +124,17 @@ public class InputTests
         Doc(("boundary", Rectangle(0, 0, 10, 8), null));
         var user = new InputUser(true, UnitSystem.Meters);
         var input = new Input(user);
-        Type("boundary\n1\n\n", () => input.FetchInput(CommandType.Concave), out _);
-        Type("boundary\n1\n5,9\n", () => input.FetchInput(CommandType.Concave), out _);
+        Host.Type("boundary\n1\n\n", () => input.FetchInput(CommandType.Concave), out _);
+        Host.Type("boundary\n1\n5,9\n", () => input.FetchInput(CommandType.Concave), out _);
 
-        Type("2,9\n", () => { input.RepickInput(new InputFeedback(InputEntityType.EntrancePoint, InputGeometryType.Point)); return true; }, out _);
+        Host.Type("2,9\n", () => { input.RepickInput(new InputFeedback(InputEntityType.EntrancePoint, InputGeometryType.Point)); return true; }, out _);
         Assert.Equal([(2000L, 8000L)], new ConvertInput(user, UnitSystem.Meters).EntrancePoints.Select(p => (p.X, p.Y)));
-        Type("3\n", () => { input.RepickInput(new InputFeedback(InputEntityType.EntrancePoint, InputGeometryType.Lines)); return true; }, out _);
+        Host.Type("3\n", () => { input.RepickInput(new InputFeedback(InputEntityType.EntrancePoint, InputGeometryType.Lines)); return true; }, out _);
         Assert.Equal(["10000,8000 0,8000"], new ConvertInput(user, UnitSystem.Meters).EntranceLines.Select(Points));
         Assert.False(user.EntrancePointSet);
-        Type("2 4\n", () => { input.RepickInput(new InputFeedback(InputEntityType.Facade, InputGeometryType.Lines)); return true; }, out _);
+        Host.Type("2 4\n", () => { input.RepickInput(new InputFeedback(InputEntityType.Facade, InputGeometryType.Lines)); return true; }, out _);
         Assert.Equal(["10000,0 10000,8000", "0,8000 0,0"], new ConvertInput(user, UnitSystem.Meters).Facades.Select(Points));
-        Type("\n", () => { input.RepickInput(new InputFeedback(InputEntityType.Facade, InputGeometryType.Lines)); return true; }, out _);
+        Host.Type("\n", () => { input.RepickInput(new InputFeedback(InputEntityType.Facade, InputGeometryType.Lines)); return true; }, out _);
         Assert.Equal(2, user.Facades.Count);
         Assert.Equal(1, RhinoDoc.ActiveDoc.Objects.Count);
     }

@@ -31,22 +31,6 @@ public class PlanReadingTests
     static void Delete(RhinoDoc doc, string layer, string text = null) =>
         doc.Objects.Delete(doc.Objects.FindByLayer(layer).Where(o => text == null || (o as Rhino.DocObjects.TextObject)?.TextGeometry.PlainText == text).Select(o => o.Id).ToList(), true);
 
-    static string Capture(Func<bool> action, out bool result)
-    {
-        var output = new StringWriter();
-        var stdout = Console.Out;
-        Console.SetOut(output);
-        try
-        {
-            result = action();
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        return output.ToString();
-    }
-
     public static IEnumerable<object[]> Faults() =>
     [
         [(Action<RhinoDoc>)(d => Delete(d, "Exterior")), "There is no closed exterior wall."],
@@ -62,7 +46,7 @@ public class PlanReadingTests
     [MemberData(nameof(Faults))]
     public void ValidationReportsEachFault(Action<RhinoDoc> change, string message)
     {
-        var output = Capture(() => new Validation(Read(Plan(change)), 100, 200).Validate(), out var valid);
+        var output = Host.Type("", () => new Validation(Read(Plan(change)), 100, 200).Validate(), out var valid);
         Assert.False(valid);
         Assert.Contains("[PlanFinder Warning] " + message, output);
         Assert.True(new Validation(Read(Plan(_ => { })), 100, 200).Validate());
