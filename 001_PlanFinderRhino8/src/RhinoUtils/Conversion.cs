@@ -51,7 +51,7 @@ namespace RhinoUtils
             var twoDimensional = standard
                 ? name.EndsWith("_2D")
                 : RhinoGeometry.CreateBoundingBox(instance.InstanceDefinition.GetObjects().Select(o => o.Geometry)).IsFlat();
-            var identifier = new BlockIdentifier(standard ? name.Split('_')[1] : name, !standard, twoDimensional);
+            var identifier = new BlockIdentifier(name.BlockTypeName(), !standard, twoDimensional);
 
             var x = instance.InstanceXform;
             var reflection = x.M00 * x.M11 - x.M01 * x.M10 < 0;

@@ -8,7 +8,7 @@ namespace RhinoUtils
 {
     public static class Extensions
     {
-        static double Tolerance => RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+        internal static double Tolerance => RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 
         public static Point3d ClosestPoint(this Curve curve, Point3d point)
         {
@@ -109,9 +109,14 @@ namespace RhinoUtils
         /// </summary>
         public static FurnitureType GetFurnitureType(this InstanceObject instance)
         {
-            var name = instance.InstanceDefinition.Name;
-            return Enum.TryParse(name.PlanFinderBlockName() ? name.Split('_')[1] : name, out FurnitureType type) ? type : FurnitureType.LifestyleBillboard;
+            return Enum.TryParse(instance.InstanceDefinition.Name.BlockTypeName(), out FurnitureType type) ? type : FurnitureType.LifestyleBillboard;
         }
+
+        /// <summary>
+        /// The FurnitureType part of a standard block's name PF_&lt;type&gt;_2D|3D; any other name as it is.
+        /// </summary>
+        internal static string BlockTypeName(this string definitionName) =>
+            definitionName.PlanFinderBlockName() ? definitionName.Split('_')[1] : definitionName;
 
         public static ObjectAttributes AttributesFromLayer(this RhinoDoc doc, string layerName) =>
             new() { LayerIndex = doc.Layers.FindName(layerName).Index };

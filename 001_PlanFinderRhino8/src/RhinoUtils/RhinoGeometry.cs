@@ -1,4 +1,3 @@
-using Rhino;
 using Rhino.Geometry;
 
 namespace RhinoUtils
@@ -22,7 +21,7 @@ namespace RhinoUtils
         /// </summary>
         public static Tuple<IEnumerable<Curve>, IEnumerable<Curve>> SegmentBasedDifference(IEnumerable<Curve> curves, IEnumerable<Curve> cutters)
         {
-            var tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+            var tolerance = Extensions.Tolerance;
             var cutterSegments = cutters.SelectMany(c => c.SafeDuplicateSegments()).ToList();
             var left = new List<Curve>();
             var covered = new List<Curve>();
