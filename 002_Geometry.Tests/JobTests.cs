@@ -52,6 +52,16 @@ public class JobTests
     }
 
     [Fact]
+    public void SlantedWallEndingOnTwoEdgesSplitsRoom()
+    {
+        // A diamond of 2,000,000 mm2 cut corner to corner of its inner square: the wall's ends lie on two edges.
+        var diamond = Poly(0, -1000, 1000, 0, 0, 1000, -1000, 0);
+        Assert.Equal([1000000.0, 1000000], diamond.Split([new PFLine(-500, -500, 500, 500)]).Select(r => (double)r.Area()));
+        // A wall through two corners meets each on two edges.
+        Assert.Equal([5000.0, 5000], Square(0, 0, 100, 100).Split([new PFLine(-50, -50, 150, 150)]).Select(r => (double)r.Area()));
+    }
+
+    [Fact]
     public void LargestEmptyRectangleAvoidsOtherWalls()
     {
         var room = lShape.Split([new PFLine(6500, 0, 6500, 4000)]).OrderBy(r => r.Area()).Last();

@@ -59,9 +59,10 @@ public class PFLine : PFMultiPoint
 
     private IEnumerable<PFLine> Intervals(IEnumerable<IntPoint> points)
     {
-        // Cut points are sorted by distance from the start, and both endpoints are added so
+        // Cut points are taken once each (a crossing at a polygon corner is found on both its
+        // edges) and sorted by distance from the start, and both endpoints are added so
         // consecutive pairs cover the whole segment in order.
-        var intPoints = points.OrderBy(DistanceFromStart).ToList();
+        var intPoints = points.Distinct().OrderBy(DistanceFromStart).ToList();
         intPoints.Insert(0, Points.First());
         intPoints.Add(Points.Last());
         foreach (var (start, end) in Common.Pairs(intPoints))
@@ -346,13 +347,13 @@ public class PFLine : PFMultiPoint
         var numeratorA = a * f - b * e;
 
         // The denominator's sign flips the inequalities: numerator A scales the parameter along
-        // the other segment, numerator B along this one, and both must lie in [0, denominator] for
-        // the crossing to fall within both segments, endpoints included.
-        if ((numeratorA < 0 == d2) || (numeratorA > denominator == d2)) return Tuple.Create(false, new IntPoint());
+        // the other segment, numerator B along this one, and both must lie between 0 and the
+        // denominator for the crossing to fall within both segments, endpoints included.
+        if (d2 ? numeratorA < 0 || numeratorA > denominator : numeratorA > 0 || numeratorA < denominator) return Tuple.Create(false, new IntPoint());
 
         var numeratorB = c * f - d * e;
 
-        if ((numeratorB < 0 == d2) || (numeratorB > denominator == d2)) return Tuple.Create(false, new IntPoint());
+        if (d2 ? numeratorB < 0 || numeratorB > denominator : numeratorB > 0 || numeratorB < denominator) return Tuple.Create(false, new IntPoint());
 
         // t is the parameter along this segment, so the crossing is rebuilt from this segment's
         // start and rounded to the integer grid.
