@@ -1,5 +1,6 @@
-// Stand-in for the plan window (WPF does not run here and is not rebuilt): it shows nothing, asks
-// for no repick and bakes; its model makes a plan plainly from the input it was given.
+// Stand-in for the plan window (WPF does not run here and is not rebuilt): shown, it asks on the
+// command line what the user would click (bake, repick an input or close); its model makes a plan
+// plainly from the input it was given.
 using Geometry;
 using Geometry.Float;
 using RhinoUtils;
@@ -22,8 +23,31 @@ namespace WPF
         public WindowModel Model { get; }
         public List<string> ErrorMessages { get; } = [];
         public bool ParsedCorrectly => ErrorMessages.Count == 0;
-        public InputFeedback.InputFeedback InputFeedBack => null;
-        public bool Bake => true;
+        public InputFeedback.InputFeedback InputFeedBack { get; private set; }
+        public bool Bake { get; private set; }
+
+        /// <summary>
+        /// Asks again until Bake, a repick or an empty line (close without baking) is typed.
+        /// </summary>
+        public bool? ShowDialog()
+        {
+            while (true)
+            {
+                Rhino.RhinoApp.WriteLine("Plan: Bake, repick (EntrancePoint Point, EntrancePoint Lines, Facade Lines) or an empty line to close:");
+                var words = Console.ReadLine()?.Split([' '], StringSplitOptions.RemoveEmptyEntries) ?? [];
+                if (words.Length == 0)
+                    return false;
+                if (words.Length == 1 && words[0] == "Bake")
+                    return Bake = true;
+                if (words.Length == 2 && Enum.IsDefined(typeof(InputFeedback.InputEntityType), words[0]) && Enum.IsDefined(typeof(InputFeedback.InputGeometryType), words[1]))
+                {
+                    InputFeedBack = new InputFeedback.InputFeedback((InputFeedback.InputEntityType)Enum.Parse(typeof(InputFeedback.InputEntityType), words[0]),
+                        (InputFeedback.InputGeometryType)Enum.Parse(typeof(InputFeedback.InputGeometryType), words[1]));
+                    return true;
+                }
+                Rhino.RhinoApp.WriteLine($"Not a choice: {string.Join(" ", words)}");
+            }
+        }
     }
 
     public class WindowModel

@@ -1,17 +1,12 @@
 // Plain stand-in for WPF's PresentationFramework (WPF does not run here and is not rebuilt): a
-// window that shows nothing, its state, and the helper that sets its owner.
+// window with its state, and the helper that sets its owner.
 namespace System.Windows
 {
-    public enum WindowState { Normal = 0, Minimized = 1, Maximized = 2 }
+    public enum WindowState { Normal = 0, Maximized = 2 }
 
     public class Window
     {
         public WindowState WindowState { get; set; }
-
-        /// <summary>
-        /// Nothing is shown: the dialog ends at once, accepted.
-        /// </summary>
-        public bool? ShowDialog() => true;
     }
 }
 
