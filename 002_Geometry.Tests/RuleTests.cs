@@ -1,12 +1,11 @@
-using ClipperLib;
 using Geometry;
 using Utils;
 using Xunit;
 using static JobTests;
 
 /// <summary>
-/// The rules the jobs rest on: integer domains, wrap-around and rounding, angles, the Clipper
-/// replacement and half-edge faces.
+/// The rules the jobs rest on: integer domains, wrap-around and rounding, angles and half-edge
+/// faces.
 /// </summary>
 public class RuleTests
 {
@@ -63,24 +62,6 @@ public class RuleTests
         Assert.True(interior.Contains(Math.PI, false));
         Assert.False(interior.Contains(Math.PI / 4, false) || interior.Contains(Math.PI / 2, false));
         Assert.True(interior.Contains(0, true));
-    }
-
-    [Fact]
-    public void ClipperFillRulesAndOrientation()
-    {
-        var subjects = new List<List<IntPoint>> { Square(0, 0, 10, 10).Points.ToList(), Square(5, 0, 15, 10).Points.ToList() };
-        var evenOdd = new List<List<IntPoint>>();
-        var clipper = new Clipper();
-        clipper.AddPolygons(subjects, PolyType.ptSubject);
-        clipper.Execute(ClipType.ctUnion, evenOdd);
-        // Covered twice is even, so the overlap drops out.
-        Assert.Equal(100, evenOdd.Sum(Clipper.Area));
-        var nonZero = new List<List<IntPoint>>();
-        clipper.Execute(ClipType.ctUnion, nonZero, PolyFillType.pftNonZero, PolyFillType.pftNonZero);
-        Assert.Equal(150, Clipper.Area(nonZero.Single()));
-        Assert.Equal(-100, Clipper.Area(Poly(0, 0, 0, 10, 10, 10, 10, 0).Points.ToList()));
-        // Collinear points are not kept.
-        Assert.Equal(4, Square(0, 0, 10, 10).ClipIntersection(Poly(-5, -5, 0, -5, 20, -5, 20, 20, -5, 20)).Single().Points.Length);
     }
 
     [Fact]

@@ -21,10 +21,6 @@ public struct IntPoint : IEquatable<IntPoint>
 
     public override int GetHashCode() => (X.GetHashCode() * 397) ^ Y.GetHashCode();
 
-    public static bool operator ==(IntPoint a, IntPoint b) => a.Equals(b);
-
-    public static bool operator !=(IntPoint a, IntPoint b) => !a.Equals(b);
-
     public override string ToString() => $"({X},{Y})";
 }
 

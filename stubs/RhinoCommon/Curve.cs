@@ -287,45 +287,33 @@ namespace Rhino.Geometry.Intersect
     public class IntersectionEvent
     {
         public double ParameterA { get; internal set; }
-        public double ParameterB { get; internal set; }
         public Point3d PointA { get; internal set; }
-        public Point3d PointB { get; internal set; }
     }
 
-    public class CurveIntersections(List<IntersectionEvent> events) : IEnumerable<IntersectionEvent>
+    public class CurveIntersections(List<IntersectionEvent> events)
     {
         public int Count => events.Count;
 
         public IntersectionEvent this[int index] => events[index];
-
-        public IEnumerator<IntersectionEvent> GetEnumerator() => events.GetEnumerator();
-
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public static class Intersection
     {
         /// <summary>
-        /// Crossings of a polyline with a polyline or a circle, in the XY plane; points closer than
-        /// the tolerance count once.
+        /// Crossings of a polyline with a circle, in the XY plane; points closer than the tolerance
+        /// count once.
         /// </summary>
         public static CurveIntersections CurveCurve(Curve curveA, Curve curveB, double tolerance, double overlapTolerance)
         {
-            if (curveA is NurbsCurve && curveB is not NurbsCurve)
-                return new(CurveCurve(curveB, curveA, tolerance, overlapTolerance)
-                    .Select(e => new IntersectionEvent { ParameterA = e.ParameterB, ParameterB = e.ParameterA, PointA = e.PointB, PointB = e.PointA }).ToList());
             var events = new List<IntersectionEvent>();
             var i = 0;
             foreach (var (a, b) in curveA.Segments())
             {
-                var hits = curveB is NurbsCurve circle ? SegmentCircle(a, b, circle.Circle) : curveB.Segments().Select(s => SegmentSegment(a, b, s.Item1, s.Item2)).Where(s => s.HasValue).Select(s => s.Value);
-                foreach (var s in hits)
+                foreach (var s in SegmentCircle(a, b, ((NurbsCurve)curveB).Circle))
                 {
                     var point = Curve.Lerp(a, b, s);
-                    if (events.Any(e => e.PointA.DistanceTo(point) < tolerance))
-                        continue;
-                    curveB.ClosestPoint(point, out var parameterB);
-                    events.Add(new IntersectionEvent { ParameterA = i + s, ParameterB = parameterB, PointA = point, PointB = curveB.PointAt(parameterB) });
+                    if (!events.Any(e => e.PointA.DistanceTo(point) < tolerance))
+                        events.Add(new IntersectionEvent { ParameterA = i + s, PointA = point });
                 }
                 i++;
             }
@@ -341,17 +329,6 @@ namespace Rhino.Geometry.Intersect
                 return [];
             var root = Math.Sqrt(discriminant);
             return new[] { (-qb - root) / (2 * qa), (-qb + root) / (2 * qa) }.Where(s => s >= 0 && s <= 1);
-        }
-
-        static double? SegmentSegment(Point3d a, Point3d b, Point3d c, Point3d d)
-        {
-            var (r, s) = (b - a, d - c);
-            var denominator = r.X * s.Y - r.Y * s.X;
-            if (denominator == 0)
-                return null;
-            var w = c - a;
-            var (t, u) = ((w.X * s.Y - w.Y * s.X) / denominator, (w.X * r.Y - w.Y * r.X) / denominator);
-            return t >= 0 && t <= 1 && u >= 0 && u <= 1 ? t : null;
         }
     }
 }

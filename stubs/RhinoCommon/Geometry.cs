@@ -31,8 +31,6 @@ namespace Rhino.Geometry
 
         public static Vector3d operator *(Vector3d v, double f) => new(v.X * f, v.Y * f, v.Z * f);
 
-        public static Vector3d operator +(Vector3d a, Vector3d b) => new(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-
         /// <summary>
         /// The vector turned a quarter clockwise about Z and scaled to length 1.
         /// </summary>
@@ -74,10 +72,12 @@ namespace Rhino.Geometry
         }
     }
 
-    public struct Line(Point3d from, Point3d to)
+    /// <summary>
+    /// Only drawn, and drawing does nothing, so its ends are not kept.
+    /// </summary>
+    public struct Line
     {
-        public Point3d From { get; set; } = from;
-        public Point3d To { get; set; } = to;
+        public Line(Point3d from, Point3d to) { }
     }
 
     public struct Plane(Point3d origin, Vector3d xAxis, Vector3d yAxis)
@@ -102,7 +102,7 @@ namespace Rhino.Geometry
         public static ComponentIndex Unset => new();
     }
 
-    public enum CurveOffsetCornerStyle { None = 0, Sharp = 1, Round = 2, Smooth = 3, Chamfer = 4 }
+    public enum CurveOffsetCornerStyle { Sharp = 1 }
 
     /// <summary>
     /// An affine transform; the bottom row is always 0 0 0 1.

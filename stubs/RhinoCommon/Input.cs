@@ -9,7 +9,7 @@ using Rhino.Geometry;
 
 namespace Rhino.Input
 {
-    public enum GetResult { Cancel = 1, Nothing = 2, Point = 4, Object = 12 }
+    public enum GetResult { Cancel = 1, Point = 4, Object = 12 }
 }
 
 namespace Rhino.Input.Custom

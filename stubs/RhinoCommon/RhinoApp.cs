@@ -13,7 +13,7 @@ namespace Rhino
         public static IntPtr MainWindowHandle() => IntPtr.Zero;
     }
 
-    public enum UnitSystem { None = 0, Millimeters = 2, Centimeters = 3, Meters = 4, Inches = 8, Feet = 9 }
+    public enum UnitSystem { Millimeters = 2, Centimeters = 3, Meters = 4, Inches = 8, Feet = 9 }
 }
 
 namespace Rhino.UI
@@ -29,9 +29,9 @@ namespace Rhino.UI
 
 namespace Rhino.Commands
 {
-    public enum Result { Success = 0, Cancel = 1, Nothing = 2, Failure = 3 }
+    public enum Result { Success = 0, Cancel = 1, Failure = 3 }
 
-    public enum RunMode { Interactive = 0, Scripted = 1 }
+    public enum RunMode { Interactive = 0 }
 
     public abstract class Command
     {
@@ -45,7 +45,7 @@ namespace Rhino.Commands
 
 namespace Rhino.PlugIns
 {
-    public enum LoadReturnCode { ErrorNoDialog = -1, ErrorShowDialog = 0, Success = 1 }
+    public enum LoadReturnCode { Success = 1 }
 
     public abstract class PlugIn
     {

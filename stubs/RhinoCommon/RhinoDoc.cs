@@ -162,8 +162,6 @@ namespace Rhino.DocObjects
 
     public class ObjRef(RhinoObject rhinoObject)
     {
-        public RhinoObject Object() => rhinoObject;
-
         public Curve Curve() => rhinoObject.Geometry as Curve;
 
         public Geometry.Point Point() => rhinoObject.Geometry as Geometry.Point;
