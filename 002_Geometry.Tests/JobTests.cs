@@ -84,6 +84,12 @@ public class JobTests
         grid.LargestRectangle();
         Assert.Equal(60, Math.Abs(grid.LargestRectanglePolygon.Area()), 6);
         Assert.Equal(4, grid.LargestRectanglePolygon.Points.Min(p => Math.Round(p.X, 6)));
+        // A triangle holds no candidate rectangle, nor any whole grid cell.
+        Polygon2DWithHoles Triangle() => new(new([new(0, 0), new(10, 0), new(0, 10)]), []);
+        Assert.Null(new LargestRectangleInPolygonWithHoles(Triangle()).LargestRectangle());
+        grid = new LargestRectangleInPolygonWithHolesCellGrid(Triangle());
+        grid.LargestRectangle();
+        Assert.Null(grid.LargestRectanglePolygon);
     }
 
     [Fact]
@@ -156,6 +162,7 @@ public class JobTests
     {
         var path = new PFPolyline([new(0, 0), new(10, 0), new(10, 10)]);
         Assert.Equal(0.75, path.Evaluate(new IntPoint(10, 5)));
+        Assert.Equal(new IntPoint(10, 10), path.PointOnRelativeLength(1));
         var line = new PFLine(50, 0, 20, 0);
         line.AlignWithPolygon(Square(0, 0, 100, 100));
         Assert.Equal(new IntPoint(20, 0), line.Start());
@@ -170,6 +177,7 @@ public class JobTests
         Assert.Equal(new IntPoint(20, 30), Geo.ScalePoint(new IntPoint(10, 10), new IntPoint(0, 0), 2, 3));
         Assert.Equal(new IntPoint(100, 200), Geo.SnapToGrid(new IntPoint(149, 151), 100));
         Assert.Equal(new IntPoint(-1, 0), Geo.RotatePoint(Geo.origin, Geo.unitY, Math.PI / 2));
+        Assert.Equal(new IntPoint(1, 0), Geo.RotationToVector(-Math.PI / 2));
     }
 
     [Fact]
@@ -212,6 +220,9 @@ public class JobTests
     {
         var morph = new PFPolyline([new(0, 0), new(10, 0)]).Morph(new PFPolyline([new(0, 10), new(10, 10)]), 0.3);
         Assert.Equal([new IntPoint(0, 3), new IntPoint(10, 3)], morph.Points);
+        // Unequal counts whose last segments turn differently pair their last points.
+        morph = new PFPolyline([new(0, 0), new(10, 0), new(10, 10)]).Morph(new PFPolyline([new(0, 10), new(10, 20)]), 0.5);
+        Assert.Equal([new IntPoint(0, 5), new IntPoint(5, 5), new IntPoint(10, 15)], morph.Points);
     }
 
     [Fact]

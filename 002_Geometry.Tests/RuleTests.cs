@@ -34,6 +34,10 @@ public class RuleTests
         Assert.Equal([(2L, 4L), (6L, 8L)], MultiDomain.IntersectDomains([new Domain(0, 4), new Domain(2, 8), new Domain(6, 10)]).Select(Ends));
         Assert.Empty(MultiDomain.IntersectDomains([new Domain(0, 4)]));
         Assert.Empty(MultiDomain.IntersectDomains([new Domain(0, 4), new Domain(4, 8)]));
+        // The float domains merge cutters without changing them.
+        List<Geometry.Float.Domain1D> cutters = [new(2, 6), new(4, 8)];
+        Assert.Equal([(0.0, 2.0), (8.0, 10.0)], new Geometry.Float.Domain1D(0, 10).Subtract(cutters).Select(d => (d.Min, d.Max)));
+        Assert.Equal(6, cutters[0].Max);
     }
 
     [Fact]

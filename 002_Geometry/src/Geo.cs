@@ -435,8 +435,7 @@ namespace Geometry
 
         public static IntPoint RotationToVector(double rotation)
         {
-            // The sign is dropped, so -pi/2 gives the same vector as +pi/2 (-X), not +X.
-            rotation = Math.Max(-rotation, rotation); // takes the absolute value of the rotation
+            rotation = rotation % (2 * Math.PI) + 2 * Math.PI; // makes the rotation positive, keeping its direction
             rotation %= 2 * Math.PI; // reduces the rotation to its minimum amount
             // Rotating the unit vector gives components of only -1, 0 or 1 after rounding.
             // Diagonal angles round to values such as (-1,1).

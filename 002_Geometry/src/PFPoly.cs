@@ -127,10 +127,9 @@ namespace Geometry
                 lengthWaskD += lengthSegmentFactor;
             }
 
-            // Past the total length, v is measured from the start of the last segment, not from
-            // the end of the path, so the result can go beyond the path. Throws if there are no
-            // segments.
-            return explodeToSegments.Last().PointOnAbsoluteLength(v);
+            // At or past the total length, the point lies on the last segment's line, v minus the
+            // total length beyond the path's end. Throws if there are no segments.
+            return explodeToSegments.Last().PointOnAbsoluteLength(v - lengthWaskD + explodeToSegments.Last().Length());
         }
 
         /// <summary>

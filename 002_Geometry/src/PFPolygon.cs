@@ -444,7 +444,7 @@ public class PFPolygon : PFPoly
         ((Points[i].Y > p.Y) != (Points[j].Y > p.Y))
         && (
           p.X
-          < ((Points[j].X - Points[i].X) * (p.Y - Points[i].Y)) / (Points[j].Y - Points[i].Y)
+          < (double)((Points[j].X - Points[i].X) * (p.Y - Points[i].Y)) / (Points[j].Y - Points[i].Y)
             + Points[i].X
         )
       )

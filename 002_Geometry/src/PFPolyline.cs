@@ -194,7 +194,7 @@ namespace Geometry
                                     --iThis;
                                 }
                             }
-                            else
+                            else if (iOther < b.Points.Length - 1)
                             {
                                 IntPoint beforeCurrentLast = Geo.VectorTwoPoint(b.Points[iOther], b.Points[iOther + 1]);
                                 IntPoint afterBefore = Geo.VectorTwoPoint(Points[iThis - 1], Points[iThis]);

@@ -15,14 +15,14 @@ namespace Geometry.Float
         /// <summary>
         /// Rotates Geometry in place so that its main direction lies on the axes, searches, then
         /// rotates both results back. Geometry is changed while the search runs, and an exception
-        /// leaves it rotated.
+        /// leaves it rotated. Gives null when no rectangle fits.
         /// </summary>
         public Polygon2D LargestRectangle()
         {
             double mainRotation = Geometry.Polygon.MainRotation();
             Geometry.Rotate(-mainRotation);
             Polygon2D largestR = LargestRectangle2();
-            largestR.Rotate(mainRotation);
+            largestR?.Rotate(mainRotation);
             Geometry.Rotate(mainRotation);
 
             return largestR;
@@ -78,7 +78,7 @@ namespace Geometry.Float
                     }
                 }
             }
-            // Stays null when no candidate fits, and the caller then calls Rotate on that null.
+            // Stays null when no candidate fits.
             return maximum;
         }
         /// <summary>

@@ -25,7 +25,7 @@ namespace Geometry.Float
             double mainRotation = Geometry.Polygon.MainRotation();
             Geometry.Rotate(-mainRotation);
             LargestRectanglePolygon = LargestRectangle2();
-            LargestRectanglePolygon.Rotate(mainRotation);
+            LargestRectanglePolygon?.Rotate(mainRotation);
             Geometry.Rotate(mainRotation);
         }
 

@@ -211,10 +211,12 @@ namespace Geometry.Float
         }
 
         /// <summary>
-        /// Returns the smallest endpoint-to-segment distance, checked in both directions.
+        /// Returns the smallest endpoint-to-segment distance, checked in both directions, or zero
+        /// when the segments cross.
         /// </summary>
         public override double Distance(Line2D line)
         {
+            if (Intersects(line).Any()) return 0;
             var d1 = Points.Min(p => line.Distance(p));
             var d2 = line.Points.Min(p => Distance(p));
             return Math.Min(d1, d2);

@@ -18,7 +18,7 @@ namespace Geometry.Float
                 return domains;
             }
 
-            var ordered = domains.OrderBy(d => d.Min).ToList();
+            var ordered = domains.OrderBy(d => d.Min).Select(d => new Domain1D(d.Min, d.Max)).ToList();
 
             var newDomains = new List<Domain1D>();
             foreach (var domain in ordered)
