@@ -77,11 +77,11 @@ namespace PlanFinderRhino8.Parsing
                     .Where(obj => box.Contains(((InstanceObject)obj).InsertionPoint));
 
             TextObjects = RhinoUtils.DocUtils.GetRhinoObjectsLayerByObjectType("Function", ObjectType.Annotation)
-                .Select(anno => (TextObject)anno)
+                .OfType<TextObject>()
                 .Where(obj => box.Contains(obj.Geometry.GetBoundingBox(false)));
 
             MetaTexts = RhinoUtils.DocUtils.GetRhinoObjectsLayerByObjectType("Meta", ObjectType.Annotation)
-                .Select(anno => (TextObject)anno)
+                .OfType<TextObject>()
                 .Where(obj => box.Contains(obj.Geometry.GetBoundingBox(false)));
         }
 

@@ -27,7 +27,7 @@ namespace PlanFinderRhino8.Shared
             // same "2D"/"3D" type.
             Block.AddBlockDefinitions(doc, bake3D ? "3D" : "2D", c.UnitSystem);
 
-            var objectTable = RhinoDoc.ActiveDoc.Objects;
+            var objectTable = doc.Objects;
 
             // Collects every baked object so the group option can cover all of them.
             var ids = new List<Guid>();

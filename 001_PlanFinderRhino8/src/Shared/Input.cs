@@ -134,7 +134,6 @@ public class Input
 
      private bool FetchEntranceGeometry()
      {
-          ExplodeBoundaryAndAddLinesForPicking();
           var getObject = new Rhino.Input.Custom.GetObject();
           getObject.SetCommandPrompt("Select entrance by segment of the boundary, or a point");
           getObject.DisablePreSelect();
@@ -144,9 +143,10 @@ public class Input
           // Repeats until a curve or point object is picked; cancelling is the only other way out.
           while (true)
           {
+               ExplodeBoundaryAndAddLinesForPicking();
                getResult = getObject.Get();
-               // The temporary segment lines are deleted after each pick, including a cancelled
-               // one, so they never stay in the document.
+               // The temporary segment lines are added before and deleted after each pick,
+               // including a cancelled one, so they never stay in the document.
                Rhino.RhinoDoc.ActiveDoc.Objects.Delete(this.InputUser.ExplodedFacadeGuidsSet, true);
                if (getObject.CommandResult() != Rhino.Commands.Result.Success)
                {
@@ -181,7 +181,6 @@ public class Input
      /// </summary>
      private List<Rhino.Geometry.Curve> FetchLinesBoundary(out bool ok, bool multiple, string prompt, bool entrance)
      {
-          ExplodeBoundaryAndAddLinesForPicking();
           var getObject = new Rhino.Input.Custom.GetObject();
           getObject.SetCommandPrompt(prompt);
           getObject.DisablePreSelect();
@@ -191,12 +190,12 @@ public class Input
           Rhino.Input.GetResult getResult;
           do
           {
+               ExplodeBoundaryAndAddLinesForPicking();
                // In multiple mode the limit is the segment count, so every segment can be picked
                // once.
                getResult = getObject.GetMultiple(1, multiple ? InputUser.Boundary.DuplicateSegments().Length : 1);
-               // Deletes the temporary lines after every attempt. A later attempt still lists
-               // their ids in ExplodedFacadeGuidsSet, so FacadeFilter may still accept ids of
-               // deleted lines.
+               // Deletes the temporary lines after every attempt; the next attempt adds them
+               // again. ExplodedFacadeGuidsSet keeps the ids of deleted lines too.
                Rhino.RhinoDoc.ActiveDoc.Objects.Delete(this.InputUser.ExplodedFacadeGuidsSet, true);
                if (getObject.CommandResult() != Rhino.Commands.Result.Success)
                {
