@@ -103,8 +103,8 @@ namespace Geometry
             {
                 // Removes only the line's own index; another line with the same geometry stays in
                 // the list and still splits it.
-                IEnumerable<PFLine> rembaLines = lines.Where((b, c) => c != a);
-                d.AddRange(lines[a].SplitWithLines(rembaLines));
+                IEnumerable<PFLine> otherLines = lines.Where((b, c) => c != a);
+                d.AddRange(lines[a].SplitWithLines(otherLines));
             }
             return d;
         }
@@ -113,16 +113,16 @@ namespace Geometry
         {
             for (int i = 0; i < lines.Count; i++)
             {
-                bool remo = true;
+                bool lastCopy = true;
                 for (int j = i + 1; j < lines.Count; j++)
                 {
                     if (lines[i].SameReversed(lines[j]))
                     {
-                        remo = false;
+                        lastCopy = false;
                         break;
                     }
                 }
-                if (remo)
+                if (lastCopy)
                 {
                     yield return lines[i];
                 }
@@ -169,7 +169,7 @@ namespace Geometry
         // this algorithm is slow: k**2
         public static List<PFPolyline> RandomlyJoinLines(List<PFLine> lines)
         {
-            List<PFPolyline> hashes = new List<PFPolyline>();
+            List<PFPolyline> polylines = new List<PFPolyline>();
 
             HashSet<int> consumed = new HashSet<int>();
 
@@ -213,11 +213,11 @@ namespace Geometry
                         }
                     }
 
-                    hashes.Add(new PFPolyline(line));
+                    polylines.Add(new PFPolyline(line));
                 }
             }
 
-            return hashes;
+            return polylines;
         }
 
         public static PFPolygon RectangleTwoPoint(IntPoint pointA, IntPoint pointC)
@@ -367,8 +367,8 @@ namespace Geometry
         {
             // Standard 2D rotation about the anchor, counterclockwise for positive angles.
             // Example: rotating (0,1) about the origin by pi/2 gives (-1,0).
-            var x = (long)((Math.Cos(angleInRadians) * (toRotate.X - anchor.X)) - (Math.Sin(angleInRadians) * (toRotate.Y - anchor.Y)) + anchor.X).ToRoundedLong(); // new x coordinate, rounding because we are working with integers
-            var y = (long)((Math.Sin(angleInRadians) * (toRotate.X - anchor.X)) + (Math.Cos(angleInRadians) * (toRotate.Y - anchor.Y)) + anchor.Y).ToRoundedLong(); // new y coordinate
+            var x = ((Math.Cos(angleInRadians) * (toRotate.X - anchor.X)) - (Math.Sin(angleInRadians) * (toRotate.Y - anchor.Y)) + anchor.X).ToRoundedLong(); // new x coordinate, rounding because we are working with integers
+            var y = ((Math.Sin(angleInRadians) * (toRotate.X - anchor.X)) + (Math.Cos(angleInRadians) * (toRotate.Y - anchor.Y)) + anchor.Y).ToRoundedLong(); // new y coordinate
             return new IntPoint(x, y);
         }
 
@@ -612,10 +612,10 @@ namespace Geometry
         {
             // Only the first result is used. If several collinear groups overlap, only one overlap
             // is reported.
-            PFLine results = AxisAlignedOperation(lines, (Func<IEnumerable<Domain>, IEnumerable<Domain>>)MultiDomain.IntersectDomains).FirstOrDefault();
-            if (results != null)
+            PFLine overlap = AxisAlignedOperation(lines, MultiDomain.IntersectDomains).FirstOrDefault();
+            if (overlap != null)
             {
-                return Tuple.Create(results.Points[0], results.Points[1], true);
+                return Tuple.Create(overlap.Points[0], overlap.Points[1], true);
             }
             else
             {

@@ -19,16 +19,16 @@ namespace Geometry
 		{
 			// Duplicate lines are dropped first so that each segment yields exactly one pair of
 			// opposite half-edges.
-			var lis = Geo.RemoveDuplicates(lines.ToList());
+			var uniqueLines = Geo.RemoveDuplicates(lines.ToList());
 
 			// We need to create a point only once. Here we group them by it's coordinates. 
-			var points = lis.SelectMany(a => a.Points).GroupBy(a => new {X = a.X, Y = a.Y}).Select(a => a.First()).ToList();
+			var points = uniqueLines.SelectMany(a => a.Points).GroupBy(a => new {X = a.X, Y = a.Y}).Select(a => a.First()).ToList();
 			// Edges refer to nodes by index into the deduplicated point list; IndexOf relies on
 			// each endpoint equalling one of the kept points.
-			List<Edge> edges = lis.Select(a => new Edge(points.IndexOf(a.Points[0]), points.IndexOf(a.Points[1]))).ToList();
+			List<Edge> edges = uniqueLines.Select(a => new Edge(points.IndexOf(a.Points[0]), points.IndexOf(a.Points[1]))).ToList();
 
 			// We add edges in both directions.
-			edges.AddRange(lis.Select(a => new Edge(points.IndexOf(a.Points[1]), points.IndexOf(a.Points[0]))).ToList());
+			edges.AddRange(uniqueLines.Select(a => new Edge(points.IndexOf(a.Points[1]), points.IndexOf(a.Points[0]))).ToList());
 
 			graph = new Graph<IntPoint, Edge>(points, edges);
 		}
@@ -44,14 +44,14 @@ namespace Geometry
 			}
 
 			// Now order it by area but remove the biggest since that is the outer contour
-			List<PFPolygon> ss = polys.OrderBy(a => a.Area()).ToList();
+			List<PFPolygon> sorted = polys.OrderBy(a => a.Area()).ToList();
 			// With CCW winding the outer contour has the largest area; a single connected
 			// component is assumed, otherwise other outer contours stay in the list. Empty input
 			// throws here.
-			ss.RemoveLast();
+			sorted.RemoveLast();
 			
-			ss.ForEach(a => a.Simplify());
-			return ss;
+			sorted.ForEach(a => a.Simplify());
+			return sorted;
 		}
 
 		public IEnumerable<PFPolygon> ConstructPolygons()

@@ -21,61 +21,61 @@ namespace Geometry
 			}
 
 			PFBoundingBox boundingBox = new PFBoundingBox();
-			for (int t = 0; t < polygon.Points.Length; t++)
+			for (int i = 0; i < polygon.Points.Length; i++)
 			{
-				IntPoint a1 = polygon.Points[t];
-				IntPoint b1 = polygon.Points.Next(t);
+				IntPoint start = polygon.Points[i];
+				IntPoint end = polygon.Points.Next(i);
 
-				PFLine l1 = new PFLine(a1, b1);
-				if (l1.Horizontal())
+				PFLine baseLine = new PFLine(start, end);
+				if (baseLine.Horizontal())
 				{
-					if (a1.X < b1.X)
+					if (start.X < end.X)
 					{
 						// we only compute a single data once because the other point is handled by it's own iteration.
-						if (polygon.ConvexCorner(t) && polygon.ConvexCorner(t.NextIndexWrap(polygon.Points.Length)))
+						if (polygon.ConvexCorner(i) && polygon.ConvexCorner(i.NextIndexWrap(polygon.Points.Length)))
 						{
-							List<Tuple<Domain, long>> segments = ComputeSegments(polygon, t, l1);
+							List<Tuple<Domain, long>> segments = ComputeSegments(polygon, i, baseLine);
 
-							PFBoundingBox bb = ComputeLargestRectangle(l1, segments, largestArea);
+							PFBoundingBox candidate = ComputeLargestRectangle(baseLine, segments, largestArea);
 
-							boundingBox = MaybeReplace(boundingBox, bb, nonRoomIntPoints, largestArea);
+							boundingBox = MaybeReplace(boundingBox, candidate, nonRoomIntPoints, largestArea);
 						}
 						else
 						{
 							// We want to extend the line till the end or till the hole (in case of a concave corner)
-							IntPoint pl = a1;
-							IntPoint pr = b1;
-							if (!polygon.ConvexCorner(t))
+							IntPoint left = start;
+							IntPoint right = end;
+							if (!polygon.ConvexCorner(i))
 							{
 								// The probe reaches 100000 units, so walls further away than that
-								// are not found. res[0] is taken to be a1 itself, which is why the
+								// are not found. hits[0] is taken to be start itself, which is why the
 								// second hit is used.
-								PFLine ll = new PFLine(new IntPoint(a1.X - 100000, a1.Y), a1);
-								var res = polygon.IntersectsLine(ll).ToList();
+								PFLine leftProbe = new PFLine(new IntPoint(start.X - 100000, start.Y), start);
+								var hits = polygon.IntersectsLine(leftProbe).ToList();
 
-								res = Geo.SortByDistance(res, a1).ToList();
-								if (res.Count > 1)
-									pl = res[1];
+								hits = Geo.SortByDistance(hits, start).ToList();
+								if (hits.Count > 1)
+									left = hits[1];
 							}
 
-							if (!polygon.ConvexCorner(t.NextIndexWrap(polygon.Points.Length)))
+							if (!polygon.ConvexCorner(i.NextIndexWrap(polygon.Points.Length)))
 							{
-								PFLine rl = new PFLine(b1, new IntPoint(b1.X + 100000, b1.Y));
-								var res = polygon.IntersectsLine(rl).ToList();
+								PFLine rightProbe = new PFLine(end, new IntPoint(end.X + 100000, end.Y));
+								var hits = polygon.IntersectsLine(rightProbe).ToList();
 
-								res = Geo.SortByDistance(res, b1).ToList();
-								if (res.Count > 1)
-									pr = res[1];
+								hits = Geo.SortByDistance(hits, end).ToList();
+								if (hits.Count > 1)
+									right = hits[1];
 							}
 
 
-							PFLine l2 = new PFLine(pl, pr);
+							PFLine extendedBase = new PFLine(left, right);
 
-							List<Tuple<Domain, long>> segments = ComputeSegments(polygon, t, l2);
+							List<Tuple<Domain, long>> segments = ComputeSegments(polygon, i, extendedBase);
 
-							PFBoundingBox bb = ComputeLargestRectangle(l2, segments, largestArea);
+							PFBoundingBox candidate = ComputeLargestRectangle(extendedBase, segments, largestArea);
 
-							boundingBox = MaybeReplace(boundingBox, bb, nonRoomIntPoints, largestArea);
+							boundingBox = MaybeReplace(boundingBox, candidate, nonRoomIntPoints, largestArea);
 						}
 					}
 				}
@@ -104,30 +104,30 @@ namespace Geometry
 		}
 
 		/// <summary>
-		/// Segments must be sorted by X. For a run p..v the height is the lowest ceiling in the
+		/// Segments must be sorted by X. For a run first..last the height is the lowest ceiling in the
 		/// run, for example ceilings 5, 3 and 8 above base Y 0 give a height of 3.
 		/// </summary>
 		static PFBoundingBox ComputeLargestRectangle(PFLine line, List<Tuple<Domain, long>> segments, bool largestArea)
 		{
 			PFBoundingBox best = new PFBoundingBox();
-			for (int p = 0; p < segments.Count; p++)
+			for (int first = 0; first < segments.Count; first++)
 			{
-				long t = segments[p].Item2 - line.Start().Y;
-				for (int v = p; v < segments.Count; v++)
+				long height = segments[first].Item2 - line.Start().Y;
+				for (int last = first; last < segments.Count; last++)
 				{
-					t = Math.Min(t, segments[v].Item2 - line.Start().Y);
-					PFBoundingBox x = new PFBoundingBox(
-						new IntPoint(segments[p].Item1.Va, line.Start().Y),
-						new IntPoint(segments[v].Item1.Vb, line.Start().Y + t)
+					height = Math.Min(height, segments[last].Item2 - line.Start().Y);
+					PFBoundingBox candidate = new PFBoundingBox(
+						new IntPoint(segments[first].Item1.Va, line.Start().Y),
+						new IntPoint(segments[last].Item1.Vb, line.Start().Y + height)
 					);
 
 					if (largestArea)
 					{
-						if (x.Area() > best.Area())
-							best = x;
+						if (candidate.Area() > best.Area())
+							best = candidate;
 					}
-					else if (x.MinSize() > best.MinSize())
-						best = x;
+					else if (candidate.MinSize() > best.MinSize())
+						best = candidate;
 				}
 			}
 
@@ -136,60 +136,59 @@ namespace Geometry
 
 		static List<Tuple<Domain, long>> ComputeSegments(PFPolygon polygon, int index, PFLine line)
 		{
-			Domain n = new Domain(line.Points[0].X, line.Points[1].X);
+			Domain baseDomain = new Domain(line.Points[0].X, line.Points[1].X);
 
-			List<Tuple<Domain, long>> p = CutOutRegion(FilterCut(polygon, index, n), n);
-			p.Sort((a, b) => a.Item2.CompareTo(b.Item2));
+			List<Tuple<Domain, long>> ceilings = CutOutRegion(FilterCut(polygon, index, baseDomain), baseDomain);
+			ceilings.Sort((a, b) => a.Item2.CompareTo(b.Item2));
 
 			// Ceilings are processed from lowest to highest, so each X range keeps only the
 			// nearest edge above it; the result is then sorted left to right for
 			// ComputeLargestRectangle.
-			return FilterPositionAndAggregate(n, p).OrderBy(a => a.Item1.Va).ToList();
+			return FilterPositionAndAggregate(baseDomain, ceilings).OrderBy(a => a.Item1.Va).ToList();
 		}
 
 		static List<Tuple<Domain, long>> CutOutRegion(List<Tuple<Domain, long>> segments, Domain domain)
 		{
-			List<Tuple<Domain, long>> i = new List<Tuple<Domain, long>>();
-			foreach (Tuple<Domain, long> t in segments)
+			List<Tuple<Domain, long>> result = new List<Tuple<Domain, long>>();
+			foreach (Tuple<Domain, long> segment in segments)
 			{
-				Domain v = t.Item1.Intersection(domain);
-				if (v.Range() > 0)
-					i.Add(Tuple.Create(v, t.Item2));
+				Domain clipped = segment.Item1.Intersection(domain);
+				if (clipped.Range() > 0)
+					result.Add(Tuple.Create(clipped, segment.Item2));
 			}
 
-			return i;
+			return result;
 		}
 
 		static List<Tuple<Domain, long>> FilterPositionAndAggregate(Domain domain, List<Tuple<Domain, long>> segments)
 		{
-			List<Tuple<Domain, long>> i = new List<Tuple<Domain, long>>();
-			List<Domain> n = new List<Domain>() { domain };
-			foreach (Tuple<Domain, long> t in segments)
+			List<Tuple<Domain, long>> result = new List<Tuple<Domain, long>>();
+			List<Domain> unclaimed = new List<Domain>() { domain };
+			foreach (Tuple<Domain, long> segment in segments)
 			{
-				List<Domain> v = new List<Domain>();
-				List<Tuple<Domain, long>> x = new List<Tuple<Domain, long>>();
-				foreach (Domain f in n)
+				List<Domain> remaining = new List<Domain>();
+				List<Tuple<Domain, long>> claimed = new List<Tuple<Domain, long>>();
+				foreach (Domain free in unclaimed)
 				{
-					List<Domain> p = f.Subtract(t.Item1);
-					v.AddRange(p);
+					remaining.AddRange(free.Subtract(segment.Item1));
 
-					Domain intersection = f.Intersection(t.Item1);
+					Domain intersection = free.Intersection(segment.Item1);
 					if (intersection.Range() > 0)
 					{
-						x.Add(Tuple.Create(intersection, t.Item2));
+						claimed.Add(Tuple.Create(intersection, segment.Item2));
 					}
 				}
 
 				// A ceiling is kept only if it covers X that no lower ceiling has claimed yet.
-				if (SumRange(v) != SumRange(n))
+				if (SumRange(remaining) != SumRange(unclaimed))
 				{
-					i.AddRange(x);
+					result.AddRange(claimed);
 				}
 
-				n = v;
+				unclaimed = remaining;
 			}
 
-			return i;
+			return result;
 		}
 
 		static long SumRange(List<Domain> domains)
@@ -199,28 +198,28 @@ namespace Geometry
 
 		static List<Tuple<Domain, long>> FilterCut(PFPolygon polygon, int index, Domain domain)
 		{
-			List<Tuple<Domain, long>> n = new List<Tuple<Domain, long>>();
-			List<IntPoint> p = polygon.Points.ToList();
-			for (int t = 0; t < p.Count; t++)
+			List<Tuple<Domain, long>> result = new List<Tuple<Domain, long>>();
+			List<IntPoint> points = polygon.Points.ToList();
+			for (int i = 0; i < points.Count; i++)
 			{
-				if (t == index)
+				if (i == index)
 				{
 					continue;
 				}
-				IntPoint v = polygon.Points.Next(t);
-				if (p[t].Y != v.Y)
+				IntPoint next = polygon.Points.Next(i);
+				if (points[i].Y != next.Y)
 					continue;
-				Domain x = new Domain(p[t].X, v.X);
-				if (!domain.Overlaps(x))
+				Domain edgeDomain = new Domain(points[i].X, next.X);
+				if (!domain.Overlaps(edgeDomain))
 					continue;
 				// Only horizontal edges strictly above the base can bound the rectangle from
 				// above.
-				if (p[t].Y <= p[index].Y)
+				if (points[i].Y <= points[index].Y)
 					continue;
-				n.Add(Tuple.Create(x, p[t].Y));
+				result.Add(Tuple.Create(edgeDomain, points[i].Y));
 			}
 
-			return n;
+			return result;
 		}
 	}
 }

@@ -31,20 +31,20 @@ namespace Geometry
 		/// The first point sets both domains to zero width and later points stretch them. With no
 		/// points the domains stay null and any later use fails.
 		/// </summary>
-		void Include(IEnumerable<IntPoint> a)
+		void Include(IEnumerable<IntPoint> points)
 		{
-			bool b = true;
-			foreach (IntPoint points in a)
+			bool first = true;
+			foreach (IntPoint point in points)
 			{
-				if (b)
+				if (first)
 				{
-					b = false;
-					X = new Domain(points.X, points.X);
-					Y = new Domain(points.Y, points.Y);
+					first = false;
+					X = new Domain(point.X, point.X);
+					Y = new Domain(point.Y, point.Y);
 					continue;
 				}
 
-				Include(points);
+				Include(point);
 			}
 		}
 
@@ -66,8 +66,7 @@ namespace Geometry
 
 		public PFBoundingBox(IEnumerable<PFMultiPoint> polys)
 		{
-			IEnumerable<IntPoint> a = polys.SelectMany(ii => ii.Points);
-			Include(a);
+			Include(polys.SelectMany(poly => poly.Points));
 		}
 
 		public PFBoundingBox(IntPoint a, IntPoint b)

@@ -165,7 +165,7 @@ public class PFLine : PFMultiPoint
         {
             case < 0f: return new IntPoint(a.X, a.Y);
             case > 1f: return new IntPoint(b.X, b.Y);
-            default: return new IntPoint((long)Round((double)(a.X + t * v)), (long)Round((double)(a.Y + t * w)));
+            default: return new IntPoint((long)Round(a.X + t * v), (long)Round(a.Y + t * w));
         }
     }
 
@@ -342,18 +342,18 @@ public class PFLine : PFMultiPoint
         // collinear segments also report no intersection here.
         if (denominator == 0) return Tuple.Create(false, new IntPoint());
 
-        var d2 = denominator > 0;
+        var positiveDenominator = denominator > 0;
         var (e, f) = (x1 - x3, y1 - y3);
         var numeratorA = a * f - b * e;
 
         // The denominator's sign flips the inequalities: numerator A scales the parameter along
         // the other segment, numerator B along this one, and both must lie between 0 and the
         // denominator for the crossing to fall within both segments, endpoints included.
-        if (d2 ? numeratorA < 0 || numeratorA > denominator : numeratorA > 0 || numeratorA < denominator) return Tuple.Create(false, new IntPoint());
+        if (positiveDenominator ? numeratorA < 0 || numeratorA > denominator : numeratorA > 0 || numeratorA < denominator) return Tuple.Create(false, new IntPoint());
 
         var numeratorB = c * f - d * e;
 
-        if (d2 ? numeratorB < 0 || numeratorB > denominator : numeratorB > 0 || numeratorB < denominator) return Tuple.Create(false, new IntPoint());
+        if (positiveDenominator ? numeratorB < 0 || numeratorB > denominator : numeratorB > 0 || numeratorB < denominator) return Tuple.Create(false, new IntPoint());
 
         // t is the parameter along this segment, so the crossing is rebuilt from this segment's
         // start and rounded to the integer grid.
@@ -364,27 +364,27 @@ public class PFLine : PFMultiPoint
         return Tuple.Create(true, new IntPoint(x, y));
     }
 
-    private Tuple<bool, IntPoint> AAIntersection(PFLine a)
+    private Tuple<bool, IntPoint> AAIntersection(PFLine other)
     {
         var aHorizontal = Horizontal();
-        var bHorizontal = a.Horizontal();
+        var bHorizontal = other.Horizontal();
         // Two horizontal or two vertical segments are treated as not intersecting, even when they
         // overlap.
         if (aHorizontal == bHorizontal) return Tuple.Create(false, new IntPoint());
 
         var d1 = ToAxisAlignedDomain();
-        var d2 = a.ToAxisAlignedDomain();
+        var d2 = other.ToAxisAlignedDomain();
         if (aHorizontal)
         {
             // This segment is horizontal here: the other segment's X must fall in this segment's X
             // range and this segment's Y in the other's Y range.
-            if (d1.Contains(a.Start().X) && d2.Contains(Start().Y))
-                return Tuple.Create(true, new IntPoint(a.Start().X, Start().Y));
+            if (d1.Contains(other.Start().X) && d2.Contains(Start().Y))
+                return Tuple.Create(true, new IntPoint(other.Start().X, Start().Y));
         }
         else
         {
-            if (d2.Contains(Start().X) && d1.Contains(a.Start().Y))
-                return Tuple.Create(true, new IntPoint(Start().X, a.Start().Y));
+            if (d2.Contains(Start().X) && d1.Contains(other.Start().Y))
+                return Tuple.Create(true, new IntPoint(Start().X, other.Start().Y));
         }
 
         return Tuple.Create(false, new IntPoint());
@@ -463,7 +463,7 @@ public class PFLine : PFMultiPoint
     public double NormalizedDistanceFromStart(IntPoint point)
     {
         // A degenerate segment has no length to divide by, so 0 is returned.
-        if (Length() < 1E-5) return 0;
+        if (Length() < tolerance) return 0;
 
         var cp = CPPoint(point);
 

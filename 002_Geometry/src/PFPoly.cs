@@ -19,9 +19,9 @@ namespace Geometry
         /// </summary>
         public override double Evaluate(IntPoint point)
         {
-            double xMax = Length();
+            double totalLength = Length();
             // A zero-length path would divide by zero, so it maps to 0.
-            if (Math.Abs(xMax) < 0.00001)
+            if (Math.Abs(totalLength) < Geo.tolerance)
             {
                 return 0;
             }
@@ -39,7 +39,7 @@ namespace Geometry
                 distance += line.Length();
             }
 
-            return distance / xMax;
+            return distance / totalLength;
         }
 
         public int ClosestSegmentIndex(IntPoint point)
@@ -55,10 +55,10 @@ namespace Geometry
             var lines = ExplodeToLines();
             foreach (var pfLine in lines)
             {
-                var (item1, item2) = line.Intersects(pfLine);
-                if (item1)
+                var (intersects, point) = line.Intersects(pfLine);
+                if (intersects)
                 {
-                    yield return item2;
+                    yield return point;
                 }
             }
         }
@@ -89,47 +89,47 @@ namespace Geometry
         /// </summary>
         public void RemoveDuplicateVertices()
         {
-            var NewPoints = new List<IntPoint> { };
+            var newPoints = new List<IntPoint> { };
             for (var index = 0; index < Points.Length; index++)
             {
                 var point = Points[index];
                 if (Geo.SamePoint(point, Points.Next(index)))
                     continue;
-                NewPoints.Add(Points[index]);
+                newPoints.Add(Points[index]);
             }
 
-            Points = NewPoints.ToArray();
+            Points = newPoints.ToArray();
         }
 
         public override IntPoint PointOnRelativeLength(double v)
         {
             // The length is rounded to a whole number, so positions snap to integer distances
             // along the path.
-            var pointIndex = (int) Math.Round(v * Length());
-            return PointAtAbsoluteLength(pointIndex);
+            var absoluteLength = (int) Math.Round(v * Length());
+            return PointAtAbsoluteLength(absoluteLength);
         }
 
         public IntPoint PointAtAbsoluteLength(int v)
         {
-            double lengthWaskD = 0;
-            var explodeToSegments = ExplodeToLines();
-            foreach (var segment in explodeToSegments)
+            double lengthWalked = 0;
+            var segments = ExplodeToLines();
+            foreach (var segment in segments)
             {
-                var lengthSegmentFactor = segment.Length();
+                var segmentLength = segment.Length();
                 // Strict comparison: a distance exactly at a segment's end goes to the start of
                 // the following segment.
-                if (lengthWaskD + lengthSegmentFactor > v)
+                if (lengthWalked + segmentLength > v)
                 {
-                    double aboLength = v - lengthWaskD;
-                    return segment.PointOnAbsoluteLength(aboLength);
+                    double lengthOnSegment = v - lengthWalked;
+                    return segment.PointOnAbsoluteLength(lengthOnSegment);
                 }
 
-                lengthWaskD += lengthSegmentFactor;
+                lengthWalked += segmentLength;
             }
 
             // At or past the total length, the point lies on the last segment's line, v minus the
             // total length beyond the path's end. Throws if there are no segments.
-            return explodeToSegments.Last().PointOnAbsoluteLength(v - lengthWaskD + explodeToSegments.Last().Length());
+            return segments.Last().PointOnAbsoluteLength(v - lengthWalked + segments.Last().Length());
         }
 
         /// <summary>

@@ -67,23 +67,23 @@ public class PFPolygon : PFPoly
     var lines = ExplodeToLines();
     // Zero-length edges are rejected because a zero vector would pass the dot-product tests
     // trivially.
-    if (lines.Any(l => l.Length() <= 0.00001))
+    if (lines.Any(l => l.Length() <= tolerance))
       return false;
 
     // Every pair of consecutive edges must have a zero dot product. Each pair of opposite edges
     // must be collinear in direction with a negative dot product, meaning they run in opposite
     // directions.
-    return SameDirection(lines[0].ToVector(), lines[1].ToVector())
-      && SameDirection(lines[1].ToVector(), lines[2].ToVector())
-      && SameDirection(lines[2].ToVector(), lines[3].ToVector())
-      && SameDirection(lines[3].ToVector(), lines[0].ToVector())
-      && Orthogonal(lines[0].ToVector(), lines[2].ToVector())
-      && Orthogonal(lines[1].ToVector(), lines[3].ToVector());
+    return Perpendicular(lines[0].ToVector(), lines[1].ToVector())
+      && Perpendicular(lines[1].ToVector(), lines[2].ToVector())
+      && Perpendicular(lines[2].ToVector(), lines[3].ToVector())
+      && Perpendicular(lines[3].ToVector(), lines[0].ToVector())
+      && Opposite(lines[0].ToVector(), lines[2].ToVector())
+      && Opposite(lines[1].ToVector(), lines[3].ToVector());
   }
 
-  static bool SameDirection(IntPoint a, IntPoint b) => DotProduct(a, b) == 0;
+  static bool Perpendicular(IntPoint a, IntPoint b) => DotProduct(a, b) == 0;
 
-  static bool Orthogonal(IntPoint a, IntPoint b) =>
+  static bool Opposite(IntPoint a, IntPoint b) =>
     CrossProduct(a, b) == 0 && DotProduct(a, b) < 0;
 
   static long DotProduct(IntPoint a, IntPoint b) => a.X * b.X + a.Y * b.Y;
@@ -129,15 +129,15 @@ public class PFPolygon : PFPoly
       centroidX += weightedCx;
       centroidY += weightedCy;
     }
-    return new((long)Common.ToRoundedLong(centroidX), (long)Common.ToRoundedLong(centroidY));
+    return new(Common.ToRoundedLong(centroidX), Common.ToRoundedLong(centroidY));
   }
 
   public double InternalRayDist(IntPoint point)
   {
-    var PoiCP = CPPoint(point);
-    var CloIndx = ClosestSegmentIndex(PoiCP);
-    var CloSeg = ExplodeToLines()[CloIndx];
-    var cpToCornerVec = new PFLine(PoiCP, CloSeg.End());
+    var closestPoint = CPPoint(point);
+    var closestIndex = ClosestSegmentIndex(closestPoint);
+    var closestSegment = ExplodeToLines()[closestIndex];
+    var cpToCornerVec = new PFLine(closestPoint, closestSegment.End());
     cpToCornerVec.Rotate(1, Math.PI / 2);
     // Stretches the rotated ray to about 100000 units so it reaches across the polygon.
     cpToCornerVec.Extend(-10, (long)(100000 - cpToCornerVec.Length()));
@@ -269,7 +269,7 @@ public class PFPolygon : PFPoly
   /// <summary>
   /// Area is signed, so the winding affects this result, not just the shape.
   /// </summary>
-  public bool HasArea() => Area() > 0.00001;
+  public bool HasArea() => Area() > tolerance;
 
   public void MakeCCW()
   {
@@ -320,9 +320,9 @@ public class PFPolygon : PFPoly
     }
     // If no edge or more than two edges touch the line's centroid, the line itself is rotated
     // instead.
-    var default1 = line.DeepCopy();
-    default1.Rotate(1, Math.PI / 2);
-    return default1.ToVector();
+    var perpendicular = line.DeepCopy();
+    perpendicular.Rotate(1, Math.PI / 2);
+    return perpendicular.ToVector();
   }
 
   public double FindRotationPerpVector(IntPoint point)
@@ -401,13 +401,13 @@ public class PFPolygon : PFPoly
   )
   {
     var count = 0;
-    foreach (var entrance in rooms)
+    foreach (var room in rooms)
     {
       var boundingBox = new PFBoundingBox(this);
       // A room with the same bounding box as this one is treated as this room and is not counted.
       if (
-        !boundingBox.Same(new(entrance))
-        && ConnectivityLength(entrance) >= minLengthToConsiderConnectivity
+        !boundingBox.Same(new(room))
+        && ConnectivityLength(room) >= minLengthToConsiderConnectivity
       )
         count++;
     }
@@ -497,8 +497,7 @@ public class PFPolygon : PFPoly
     IEnumerable<PFMultiPoint> nonRoomWalls
   )
   {
-    var lerp = LargestRectangleInPolygon.Compute(this, largestArea, nonRoomWalls);
-    return lerp;
+    return LargestRectangleInPolygon.Compute(this, largestArea, nonRoomWalls);
   }
 
   public void SnapToGrid(int gridSize) =>
@@ -522,9 +521,9 @@ public class PFPolygon : PFPoly
       splitLines.AddRange(divider.ClipWithPolygon(this));
     // The polygon's own edges are included so the cells formed with the dividers are closed.
     splitLines.AddRange(ExplodeToLines());
-    var collinisghtFixedLines = SplitLinesWithEachOther(splitLines);
-    var pouchy = SplitByCellBounding(collinisghtFixedLines).Item1;
-    return LinesToInternalPolygons(pouchy);
+    var splitEachOther = SplitLinesWithEachOther(splitLines);
+    var cellBoundingLines = SplitByCellBounding(splitEachOther).Item1;
+    return LinesToInternalPolygons(cellBoundingLines);
   }
 
   /// <summary>

@@ -49,7 +49,7 @@ namespace Geometry
         {
             int index = 0;
             PFLine[] lines = ExplodeToLines();
-            var value = double.MaxValue;
+            var bestScore = double.MaxValue;
             for (int i = 0; i < lines.Length; i++)
             {
                 var line = lines[i];
@@ -58,13 +58,13 @@ namespace Geometry
                 // point 2 units along it, so the segment lying closest along the boundary is
                 // picked.
                 var otherPoint = line.PointOnAbsoluteLength(2);
-                var secondGuess = 0.0;
-                secondGuess += boundary.Distance(start);
-                secondGuess += boundary.Distance(otherPoint);
+                var score = 0.0;
+                score += boundary.Distance(start);
+                score += boundary.Distance(otherPoint);
 
-                if (secondGuess < value)
+                if (score < bestScore)
                 {
-                    value = secondGuess;
+                    bestScore = score;
                     index = i;
                 }
             }
@@ -122,12 +122,12 @@ namespace Geometry
             // With unequal counts, both pairings are tried. Pass 0 and pass 1 resolve turning
             // segments by stepping back on opposite sides, and the pass that needed fewer padding
             // points at the ends wins, with ties going to pass 1.
-            int[] maxs = new int[2];
+            int[] paddingCounts = new int[2];
             List<IntPoint>[] pointList = new List<IntPoint>[2];
-            for (int iterator = 0; iterator < 2; iterator++)
+            for (int pass = 0; pass < 2; pass++)
             {
                 List<IntPoint> pointsNew = new List<IntPoint>();
-                int maxReached = 0;
+                int paddingCount = 0;
                 int iThis = 0;
                 int iOther = 0;
                 while (iThis < Points.Length || iOther < b.Points.Length)
@@ -146,14 +146,14 @@ namespace Geometry
                         var scaleVector = Geo.ScaleVector(Geo.VectorTwoPoint(Points.Last(), b.Points[iOther]), param);
                         pointsNew.Add(Geo.TranslatePoint(Points.Last(), scaleVector));
                         ++iOther;
-                        ++maxReached;
+                        ++paddingCount;
                     }
                     else if (iOther == b.Points.Length)  //extend 2
                     {
                         var scaleVector = Geo.ScaleVector(Geo.VectorTwoPoint(Points[iThis], b.Points.Last()), param);
                         pointsNew.Add(Geo.TranslatePoint(Points[iThis], scaleVector));
                         ++iThis;
-                        ++maxReached;
+                        ++paddingCount;
                     }
                     else //regular
                     {
@@ -162,7 +162,7 @@ namespace Geometry
                         // Segments are treated as parallel when the angle modulo pi is near zero.
                         // Those pairs are matched directly, and the others step one index back so
                         // that a turn on one side lines up with the matching turn on the other.
-                        bool mayCross = Math.Abs(Geo.AngleBetween(vectorBefore, vector) % Math.PI) >= 0.00001;
+                        bool mayCross = Math.Abs(Geo.AngleBetween(vectorBefore, vector) % Math.PI) >= Geo.tolerance;
                         if (!mayCross)
                         {
                             var scaleVector = Geo.ScaleVector(Geo.VectorTwoPoint(Points[iThis], b.Points[iOther]), param);
@@ -174,9 +174,9 @@ namespace Geometry
                             {
                                 IntPoint afterCurrentFirst = Geo.VectorTwoPoint(Points[iThis], Points[iThis + 1]);
                                 IntPoint beforeOtherSecond = Geo.VectorTwoPoint(b.Points[iOther - 1], b.Points[iOther]);
-                                if (Geo.AngleBetween(afterCurrentFirst, beforeOtherSecond) < 0.00001)
+                                if (Geo.AngleBetween(afterCurrentFirst, beforeOtherSecond) < Geo.tolerance)
                                 {
-                                    if (iterator == 0)
+                                    if (pass == 0)
                                     {
                                         --iThis;
                                     }
@@ -185,7 +185,7 @@ namespace Geometry
                                         --iOther;
                                     }
                                 }
-                                else if (iterator == 0)
+                                else if (pass == 0)
                                 {
                                     --iOther;
                                 }
@@ -198,9 +198,9 @@ namespace Geometry
                             {
                                 IntPoint beforeCurrentLast = Geo.VectorTwoPoint(b.Points[iOther], b.Points[iOther + 1]);
                                 IntPoint afterBefore = Geo.VectorTwoPoint(Points[iThis - 1], Points[iThis]);
-                                if (Geo.AngleBetween(beforeCurrentLast, afterBefore) < 0.00001)
+                                if (Geo.AngleBetween(beforeCurrentLast, afterBefore) < Geo.tolerance)
                                 {
-                                    if (iterator == 0)
+                                    if (pass == 0)
                                     {
                                         --iOther;
                                     }
@@ -209,7 +209,7 @@ namespace Geometry
                                         --iThis;
                                     }
                                 }
-                                else if (iterator == 0)
+                                else if (pass == 0)
                                 {
                                     --iThis;
                                 }
@@ -225,13 +225,13 @@ namespace Geometry
                         ++iOther;
                     }
                 }
-                maxs[iterator] = maxReached;
-                pointList[iterator] = pointsNew;
+                paddingCounts[pass] = paddingCount;
+                pointList[pass] = pointsNew;
             }
 
-            // maxs holds the padding count of each pass, and the pass with fewer padded pairs is
+            // paddingCounts holds the padding count of each pass, and the pass with fewer padded pairs is
             // returned.
-            return maxs[0] >= maxs[1] ? new PFPolyline(pointList[1]) : new PFPolyline(pointList[0]);
+            return paddingCounts[0] >= paddingCounts[1] ? new PFPolyline(pointList[1]) : new PFPolyline(pointList[0]);
         }
 
         public override void Simplify()

@@ -41,7 +41,7 @@ namespace Geometry
             {
                 for (int y = minY; y <= maxY; y++)
                 {
-                    IntPoint point = new IntPoint((long)(x * gridSize - PADDINGFIX), (long)(y * gridSize - PADDINGFIX));
+                    IntPoint point = new IntPoint(x * gridSize - PADDINGFIX, y * gridSize - PADDINGFIX);
                     if (polygon.Contains(point))
                     {
                         // Padding shifts indices into the matrix's margin so that negative
