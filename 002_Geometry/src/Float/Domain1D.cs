@@ -61,9 +61,9 @@ namespace Geometry.Float
 
         public IEnumerable<Domain1D> Intersection(List<Domain1D> domains)
         {
-            foreach (var item in domains)
+            foreach (var domain in domains)
             {
-                var r = Intersection(item);
+                var r = Intersection(domain);
                 // Slivers of near-zero width, including the empty result for disjoint domains, are
                 // left out.
                 if (!r.IsAlmostEmpty())
@@ -127,12 +127,12 @@ namespace Geometry.Float
             // Others are merged first so that overlapping cutters are not subtracted twice. Each
             // merged piece is then cut from every remaining fragment.
             var union = MultiDomain.UnionDomains(others).ToList();
-            foreach (var item in union)
+            foreach (var cutter in union)
             {
                 List<Domain1D> newResult = new List<Domain1D>();
-                foreach (var item2 in result)
+                foreach (var fragment in result)
                 {
-                    newResult.AddRange(item2.Subtract(item));
+                    newResult.AddRange(fragment.Subtract(cutter));
                 }
                 result = newResult;
             }

@@ -71,20 +71,20 @@ namespace Geometry.Float
         /// </summary>
         public static IList<Point2D> RemoveDuplicatePoints(List<Point2D> points, double epsilon)
         {
-            List<Point2D> nPoints = new List<Point2D>();
+            List<Point2D> kept = new List<Point2D>();
             if (points.Count > 0)
             {
-                nPoints.Add(points[0]);
+                kept.Add(points[0]);
             }
 
             for (int i = 1; i < points.Count; i++)
             {
-                if (!nPoints.Any(a => a.AlmostEquals(points[i], epsilon)))
+                if (!kept.Any(a => a.AlmostEquals(points[i], epsilon)))
                 {
-                    nPoints.Add(points[i]);
+                    kept.Add(points[i]);
                 }
             }
-            return nPoints;
+            return kept;
         }
 
 

@@ -21,37 +21,37 @@ namespace Geometry.Float
         {
             double mainRotation = Geometry.Polygon.MainRotation();
             Geometry.Rotate(-mainRotation);
-            Polygon2D largestR = LargestRectangle2();
-            largestR?.Rotate(mainRotation);
+            Polygon2D largest = FindLargestRectangle();
+            largest?.Rotate(mainRotation);
             Geometry.Rotate(mainRotation);
 
-            return largestR;
+            return largest;
         }
 
         /// <summary>
         /// Candidate rectangles use a top corner and a bottom corner on different X levels, and a
         /// candidate counts only if it lies entirely inside the shape.
         /// </summary>
-        private Polygon2D LargestRectangle2()
+        private Polygon2D FindLargestRectangle()
         {
             var points = PointsOnConcavities();
             this.Points = points.ToList();
-            var PointsOnLevel = DivideIntoLevels(points).ToList();
+            var pointsOnLevel = DivideIntoLevels(points).ToList();
 
             Polygon2D? maximum = null;
 
             // The last level is never a top level because it has no level to its right.
-            for (int i = 0; i < PointsOnLevel.Count - 1; i++)
+            for (int i = 0; i < pointsOnLevel.Count - 1; i++)
             {
-                List<Point2D> topLevel = PointsOnLevel[i];
+                List<Point2D> topLevel = pointsOnLevel[i];
                 // Each level is sorted by Y, and the last point of a level is never used as a top
                 // corner.
                 for (int j = 0; j < topLevel.Count - 1; j++)
                 {
                     Point2D topPoint = topLevel[j];
-                    for (int bottomLevelInd = i + 1; bottomLevelInd < PointsOnLevel.Count; bottomLevelInd++)
+                    for (int bottomLevelInd = i + 1; bottomLevelInd < pointsOnLevel.Count; bottomLevelInd++)
                     {
-                        List<Point2D> bottomLevel = PointsOnLevel[bottomLevelInd];
+                        List<Point2D> bottomLevel = pointsOnLevel[bottomLevelInd];
                         for (int bottomPointInd = 0; bottomPointInd < bottomLevel.Count; bottomPointInd++)
                         {
                             Point2D bottomPoint = bottomLevel[bottomPointInd];
@@ -100,8 +100,8 @@ namespace Geometry.Float
             List<List<Point2D>> pointsOnLevel = new List<List<Point2D>>();
             foreach (var level in levels)
             {
-                var levelP = points.Where(a => Common.AlmostEquals(a.X, level)).OrderBy(a => a.Y).ToList();
-                pointsOnLevel.Add(levelP);
+                var levelPoints = points.Where(a => Common.AlmostEquals(a.X, level)).OrderBy(a => a.Y).ToList();
+                pointsOnLevel.Add(levelPoints);
             }
             return pointsOnLevel;
         }
@@ -128,30 +128,29 @@ namespace Geometry.Float
             return GeoFloat.RemoveDuplicatePoints(points, GeoFloat.tolerance);
         }
     
-        private void AddPointsPolygonInteriorAngle(List<Point2D> points, Polygon2D poly, bool holeP)
+        private void AddPointsPolygonInteriorAngle(List<Point2D> points, Polygon2D poly, bool isHole)
         {
             // On the outer boundary, corners wider than a right angle (plus tolerance) are treated
             // as concave. For holes the set is inverted, because a hole's sharp corners point into
             // the usable area.
             var concaveIndexes = Enumerable.Range(0, poly.Points.Length).Where(a => poly.InteriorAngleCorner(a) > Math.PI / 2 + GeoFloat.tolerance);
-            if (holeP)
+            if (isHole)
             {
                 concaveIndexes = Enumerable.Range(0, poly.Points.Length).Except(concaveIndexes);
             }
 
             foreach (var index in concaveIndexes)
             {
-                var mainP = poly.Points[index];
                 var next = Common.Next<Point2D>(poly.Points, index) - poly.Points[index];
                 var prev = Common.Prev<Point2D>(poly.Points, index) - poly.Points[index];
 
                 // For holes, next and prev are swapped so that the angular sweep covers the
                 // interior side despite the opposite winding.
-                var next1 = holeP ? GeoFloat.AngleBetweenPositive(Point2D.XVector, prev) : GeoFloat.AngleBetweenPositive(Point2D.XVector, next);
-                var prev1 = holeP ? GeoFloat.AngleBetweenPositive(Point2D.XVector, next) : GeoFloat.AngleBetweenPositive(Point2D.XVector, prev);
+                var nextAngle = isHole ? GeoFloat.AngleBetweenPositive(Point2D.XVector, prev) : GeoFloat.AngleBetweenPositive(Point2D.XVector, next);
+                var prevAngle = isHole ? GeoFloat.AngleBetweenPositive(Point2D.XVector, next) : GeoFloat.AngleBetweenPositive(Point2D.XVector, prev);
 
 
-                CircularDomain domain = new CircularDomain(next1, prev1, 2 * Math.PI);
+                CircularDomain domain = new CircularDomain(nextAngle, prevAngle, 2 * Math.PI);
 
                 // Casts a ray along each axis direction (0, π/2, π, 3π/2) that opens into the
                 // interior. Each ray starts one unit off the vertex, so it does not hit its own

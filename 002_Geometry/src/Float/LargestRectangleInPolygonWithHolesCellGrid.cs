@@ -24,13 +24,13 @@ namespace Geometry.Float
         {
             double mainRotation = Geometry.Polygon.MainRotation();
             Geometry.Rotate(-mainRotation);
-            LargestRectanglePolygon = LargestRectangle2();
+            LargestRectanglePolygon = FindLargestRectangle();
             LargestRectanglePolygon?.Rotate(mainRotation);
             Geometry.Rotate(mainRotation);
         }
 
 
-        private Polygon2D? LargestRectangle2()
+        private Polygon2D? FindLargestRectangle()
         {
 
             GenerateValues();
@@ -158,13 +158,13 @@ namespace Geometry.Float
                     // columns while all of its cells stay usable.
                     foreach (var inner in Common.GetAllDomainsEndsInclusive(pair[0], pair[1]))
                     {
-                        int maxY = index;
+                        int maxX = index;
                         int i = index + 1;
                         while (i < rows.Length)
                         {
                             if (inner.All(a => filledCells[i, a]))
                             {
-                                maxY = i;
+                                maxX = i;
                             }
                             else
                             {
@@ -172,14 +172,14 @@ namespace Geometry.Float
                             }
                             i++;
                         }
-                        Point2D a1 = new Point2D(xCellValues[index], yCellValues[inner[0]]);
+                        Point2D minCorner = new Point2D(xCellValues[index], yCellValues[inner[0]]);
                         // The far corner uses index+1, because cell k spans grid values k to k+1.
-                        Point2D a2 = new Point2D(xCellValues[maxY + 1], yCellValues[inner.Last() + 1]);
-                        double area = Area(a1, a2);
+                        Point2D maxCorner = new Point2D(xCellValues[maxX + 1], yCellValues[inner.Last() + 1]);
+                        double area = Area(minCorner, maxCorner);
                         if (area > currentMax)
                         {
                             currentMax = area;
-                            currentPoly = GeoFloat.AxisAlignedRectangleFromCornerPoints(a1, a2);
+                            currentPoly = GeoFloat.AxisAlignedRectangleFromCornerPoints(minCorner, maxCorner);
                         }
                     }
                 }

@@ -25,8 +25,8 @@ namespace Geometry.Float
         /// </summary>
         public Line2D(Point2D point, Point2D vector, double length)
         {
-            var module = vector.Length();
-            var factor = length / module;
+            var vectorLength = vector.Length();
+            var factor = length / vectorLength;
             var b = new Point2D(point.X + vector.X * factor, point.Y + vector.Y * factor);
             Points = new []
             {
@@ -222,12 +222,12 @@ namespace Geometry.Float
             return Math.Min(d1, d2);
         }
 
-        internal IEnumerable<Point2D> Intersects(Line2D a)
+        internal IEnumerable<Point2D> Intersects(Line2D other)
         {
             var a1 = Points[0];
             var a2 = Points[1];
-            var b1 = a.Points[0];
-            var b2 = a.Points[1];
+            var b1 = other.Points[0];
+            var b2 = other.Points[1];
             double denominator = ((a1.X - a2.X) * (b1.Y - b2.Y)) - ((a1.Y - a2.Y) * (b1.X - b2.X));
             // Parallel or collinear segments yield no point.
             if (denominator == 0)
@@ -254,7 +254,7 @@ namespace Geometry.Float
         /// <summary>
         /// True when the segment is horizontal or vertical within tolerance.
         /// </summary>
-        internal bool SameDirection(double tolerance)
+        internal bool IsAxisAligned(double tolerance)
         {
             return Utils.Common.AlmostEqualsZero(DeltaX(), tolerance) ||
                    Utils.Common.AlmostEqualsZero(DeltaY(), tolerance);

@@ -48,8 +48,8 @@ namespace Geometry.Float
                 return null;
             }
 
-            var pol = segments.OrderBy(s => s.Distance(point)).First();
-            return pol.CPPoint(point);
+            var closest = segments.OrderBy(s => s.Distance(point)).First();
+            return closest.CPPoint(point);
         }
 
         public override double Distance(Point2D point)
@@ -73,7 +73,7 @@ namespace Geometry.Float
         {
             var totalLength = Length();
             // A near-zero total length returns 0 rather than dividing.
-            if (Math.Abs(totalLength) < 1e-5)
+            if (Math.Abs(totalLength) < GeoFloat.tolerance)
             {
                 return 0;
             }
@@ -108,20 +108,19 @@ namespace Geometry.Float
 
         public double Distance(Poly b)
         {
-            var a1 = ExplodeToLines();
-            var a2 = b.ExplodeToLines();
+            var lines = ExplodeToLines();
+            var otherLines = b.ExplodeToLines();
             // If either shape has no segments, MaxValue is returned.
-            double minimun = double.MaxValue;
-            for (int i = 0; i < a1.Length; i++)
+            double minimum = double.MaxValue;
+            for (int i = 0; i < lines.Length; i++)
             {
-                for (int j = 0; j < a2.Length; j++)
+                for (int j = 0; j < otherLines.Length; j++)
                 {
-                    var min = a1[i].Distance(a2[j]);
-                    minimun = Math.Min(minimun, min);
+                    minimum = Math.Min(minimum, lines[i].Distance(otherLines[j]));
                 }
             }
 
-            return minimun;
+            return minimum;
         }
 
         /// <summary>

@@ -59,14 +59,13 @@ public class Polygon2D : Poly
 
     public override double Length()
     {
-        double ret = 0;
+        double length = 0;
         for (int i = 0; i < Points.Length; i++)
         {
-            double sd = Points[i].Distance(Points.Next(i));
-            ret += sd;
+            length += Points[i].Distance(Points.Next(i));
         }
 
-        return ret;
+        return length;
     }
 
     /// <summary>
@@ -75,16 +74,16 @@ public class Polygon2D : Poly
     /// </summary>
     public override void Simplify()
     {
-        List<Point2D> sol = new List<Point2D>();
+        List<Point2D> corners = new List<Point2D>();
         for (int i = 0; i < Points.Length; i++)
         {
             if (CornerPoint(i))
             {
-                sol.Add(Points[i]);
+                corners.Add(Points[i]);
             }
         }
 
-        Points = sol.ToArray();
+        Points = corners.ToArray();
 
         RemoveDuplicateVertices();
     }
@@ -216,9 +215,9 @@ public class Polygon2D : Poly
 
     internal IEnumerable<Point2D> Intersects(Line2D line)
     {
-        foreach (var pl in ExplodeToLines())
+        foreach (var edge in ExplodeToLines())
         {
-            foreach (var pt in pl.Intersects(line))
+            foreach (var pt in edge.Intersects(line))
             {
                 yield return pt;
             }

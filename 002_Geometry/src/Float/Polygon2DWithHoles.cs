@@ -67,9 +67,9 @@ public class Polygon2DWithHoles
             yield return pt;
         }
 
-        foreach (var holePol in Holes.SelectMany(a => a.Intersects(line)))
+        foreach (var pt in Holes.SelectMany(a => a.Intersects(line)))
         {
-            yield return holePol;
+            yield return pt;
         }
     }
 
@@ -88,11 +88,11 @@ public class Polygon2DWithHoles
 
     public List<Line2D> AllLines()
     {
-        List<Line2D> provisory = new List<Line2D>();
-        provisory.AddRange(Polygon.ExplodeToLines());
-        provisory.AddRange(Holes.SelectMany(a => a.ExplodeToLines()));
+        List<Line2D> lines = new List<Line2D>();
+        lines.AddRange(Polygon.ExplodeToLines());
+        lines.AddRange(Holes.SelectMany(a => a.ExplodeToLines()));
 
-        return provisory;
+        return lines;
     }
 
     public bool Contains(Point2D point)

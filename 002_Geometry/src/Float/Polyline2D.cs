@@ -28,14 +28,13 @@ public class Polyline2D : Poly
 
     public override double Length()
     {
-        double ret = 0;
+        double length = 0;
         for (int i = 0; i < Points.Length - 1; i++)
         {
-            double sd = Points[i].Distance(Points[i + 1]);
-            ret += sd;
+            length += Points[i].Distance(Points[i + 1]);
         }
 
-        return ret;
+        return length;
     }
 
     /// <summary>
@@ -44,17 +43,17 @@ public class Polyline2D : Poly
     /// </summary>
     public override void Simplify()
     {
-        List<Point2D> sol = new() { Points.First() };
+        List<Point2D> kept = new() { Points.First() };
         for (int i = 1; i < Points.Length - 1; i++)
         {
             if (CornerPoint(i))
             {
-                sol.Add(Points[i]);
+                kept.Add(Points[i]);
             }
         }
 
-        sol.Add(Points.Last());
-        Points = sol.ToArray();
+        kept.Add(Points.Last());
+        Points = kept.ToArray();
 
         RemoveDuplicateVertices();
     }
