@@ -130,10 +130,10 @@ internal class ConvertedDocumentGeometry
           polylines.AddRange(meshes.Select(mesh => mesh.GetOutlines(RhinoGeometry.XYPlane)).SelectMany(p => p));
 
           var extrusions = geometries.FilterByGeometryType<Extrusion>();
-          polylines.AddRange(extrusions.SelectMany(mesh => mesh.ToBrep().DuplicateEdgeCurves().Select(p => RhinoGeometry.ToPolyline(p))));
+          polylines.AddRange(extrusions.SelectMany(extrusion => extrusion.ToBrep().DuplicateEdgeCurves().Select(p => RhinoGeometry.ToPolyline(p))));
 
           var breps = geometries.FilterByGeometryType<Brep>();
-          polylines.AddRange(breps.SelectMany(mesh => mesh.DuplicateEdgeCurves().Select(p => RhinoGeometry.ToPolyline(p))));
+          polylines.AddRange(breps.SelectMany(brep => brep.DuplicateEdgeCurves().Select(p => RhinoGeometry.ToPolyline(p))));
 
           return polylines.Select(curve => Conversion.PolylineToPolyline(curve));
      }

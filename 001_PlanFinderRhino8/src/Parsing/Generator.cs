@@ -42,8 +42,8 @@ namespace PlanFinderRhino8.Parsing
                 !((InstanceObject)dp).InstanceDefinition.Name.Contains("Entrance"));
 
 
-            var cIWithDoors = SplitCenterLinesWithDoors(documentGeometry.CenterLinesInteriorWalls, doorPointsNonEntrance, conversion);
-            var cEWithDoors = SplitCenterLinesWithDoors(documentGeometry.CenterLinesExteriorWalls, doorPointsEntrance, conversion);
+            var interiorLinesWithDoors = SplitCenterLinesWithDoors(documentGeometry.CenterLinesInteriorWalls, doorPointsNonEntrance, conversion);
+            var exteriorLinesWithDoors = SplitCenterLinesWithDoors(documentGeometry.CenterLinesExteriorWalls, doorPointsEntrance, conversion);
             
             // A window is kept only if its midpoint lies on an exterior wall line; others are
             // ignored everywhere below.
@@ -51,12 +51,12 @@ namespace PlanFinderRhino8.Parsing
                 documentGeometry.CenterLinesExteriorWalls.Any(cw => cw.Touches(w.PointAtNormalizedLength(0.5))));
             // Removes window spans from the exterior walls, so Item1 is the wall left over and
             // Item2 the window pieces, joined into continuous window segments.
-            var correctedWindowTuple = RhinoGeometry.SegmentBasedDifference(cEWithDoors, correctedWindows);
-            cEWithDoors = correctedWindowTuple.Item1;
+            var correctedWindowTuple = RhinoGeometry.SegmentBasedDifference(exteriorLinesWithDoors, correctedWindows);
+            exteriorLinesWithDoors = correctedWindowTuple.Item1;
             var windowSegments = Curve.JoinCurves(correctedWindowTuple.Item2);
             
-            var allWalls = cIWithDoors.ThickenCurves(interiorWallWidth).ToList();
-            var outerWalls = cEWithDoors.ThickenCurves(exteriorWallWidth);
+            var allWalls = interiorLinesWithDoors.ThickenCurves(interiorWallWidth).ToList();
+            var outerWalls = exteriorLinesWithDoors.ThickenCurves(exteriorWallWidth);
             var outerWallsWithWindows = correctedWindows.ThickenCurves(exteriorWallWidth);
             var outerLayer = new List<Curve>();
             outerLayer.AddRange(outerWalls);
@@ -116,9 +116,9 @@ namespace PlanFinderRhino8.Parsing
                 var correctDoorDivisionPoints = new List<double>();
                 var correctLocations = new List<Point3d>();
 
-                foreach (var doorO in doorPoints)
+                foreach (var doorObject in doorPoints)
                 {
-                    var door = ((InstanceObject)doorO);
+                    var door = (InstanceObject)doorObject;
                     var loc = door.InsertionPoint;
 
                     centerLine.ClosestPoint(loc, out double param);
@@ -162,8 +162,7 @@ namespace PlanFinderRhino8.Parsing
 
         private static void AddCurvesToDoc(RhinoDoc doc, IEnumerable<Curve> curves, string layerName)
         {
-            var generatedWallAttributes = doc.AttributesFromLayer(layerName);
-            AddCurvesToDoc(doc, curves, generatedWallAttributes);
+            AddCurvesToDoc(doc, curves, doc.AttributesFromLayer(layerName));
         }
 
         private static void AddCurvesToDoc(RhinoDoc doc, IEnumerable<Curve> curves, ObjectAttributes attributes)
@@ -185,13 +184,13 @@ namespace PlanFinderRhino8.Parsing
                                             double exteriorWallWidth, List<Curve> allWalls, string layerName,
                                             long depth)
         {
-            var csThickened = new List<Curve>();
-            foreach (var kitchenLine in furnitureLines)
+            var thickened = new List<Curve>();
+            foreach (var furnitureLine in furnitureLines)
             {
-                var children = kitchenLine.SafeDuplicateSegments();
-                foreach (var kitchenSegment in children)
+                var segments = furnitureLine.SafeDuplicateSegments();
+                foreach (var segment in segments)
                 {
-                    var difference = GetAdditionalDepth(kitchenSegment, centerLinesInteriorWalls, centerLinesExteriorWalls,
+                    var difference = GetAdditionalDepth(segment, centerLinesInteriorWalls, centerLinesExteriorWalls,
                         interiorWallWidth, exteriorWallWidth);
                     // Segments on a wall line are first shifted by half the wall width so the
                     // furniture starts at the wall face, not its center.
@@ -199,33 +198,29 @@ namespace PlanFinderRhino8.Parsing
                     {
                         // Only the first offset result is used; the side follows the segment
                         // direction and the XY plane.
-                        var ds = kitchenSegment.Offset(RhinoGeometry.XYPlane, difference,
+                        var shifted = segment.Offset(RhinoGeometry.XYPlane, difference,
                             0.01, CurveOffsetCornerStyle.Sharp)[0];
 
-                        var tk = ds.ThickenNonClosedCurveByOffset(conversion.YoloScalarToRhinoScalar(depth));
-
-                        csThickened.Add(tk);
+                        thickened.Add(shifted.ThickenNonClosedCurveByOffset(conversion.YoloScalarToRhinoScalar(depth)));
                     }
                     else
                     {
-                        var tk = kitchenSegment.ThickenNonClosedCurveByOffset(conversion.YoloScalarToRhinoScalar(depth));
-
-                        csThickened.Add(tk);
+                        thickened.Add(segment.ThickenNonClosedCurveByOffset(conversion.YoloScalarToRhinoScalar(depth)));
                     }
                 }
             }
             
-            var c2 = Curve.CreateBooleanUnion(csThickened, 0.01).CreateBooleanDifference(allWalls);
-            AddCurvesToDoc(doc, c2, layerName);
+            var furniture = Curve.CreateBooleanUnion(thickened, 0.01).CreateBooleanDifference(allWalls);
+            AddCurvesToDoc(doc, furniture, layerName);
         }
         
-        private double GetAdditionalDepth(Curve kitchenSegment, IEnumerable<Curve> centerLinesInteriorWalls, 
+        private double GetAdditionalDepth(Curve segment, IEnumerable<Curve> centerLinesInteriorWalls, 
                                             IEnumerable<Curve> centerLinesExteriorWalls, 
                                             double interiorWallWidth, double exteriorWallWidth)
         {
             // Exterior walls win when a segment meets both kinds.
-            if (kitchenSegment.SegmentBasedIntersectionBool(centerLinesExteriorWalls)) return exteriorWallWidth / 2;
-            if (kitchenSegment.SegmentBasedIntersectionBool(centerLinesInteriorWalls)) return interiorWallWidth / 2;
+            if (segment.SegmentBasedIntersectionBool(centerLinesExteriorWalls)) return exteriorWallWidth / 2;
+            if (segment.SegmentBasedIntersectionBool(centerLinesInteriorWalls)) return interiorWallWidth / 2;
             
             return 0;
         }

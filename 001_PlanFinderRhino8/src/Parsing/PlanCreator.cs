@@ -133,11 +133,11 @@ internal class PlanCreator
             var distToPlanPolygon = planPolygon.Distance(intPoint);
             // The threshold is half the exterior wall width plus a tolerance of 2 units and a tiny
             // epsilon. For example, a half width of 10 gives about 12.00001.
-            var thresholdd = CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior() + 1e-05 + 2;
+            var exteriorThreshold = CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior() + global::Utils.Common.tolerance + 2;
 
             // The exterior boundary has priority; a point near both it and an interior wall snaps
             // to the boundary.
-            if (distToPlanPolygon < thresholdd)
+            if (distToPlanPolygon < exteriorThreshold)
             {
                 // Moves the point to the closest point on the polygon.
                 var cpPoint = planPolygon.CPPoint(intPoint);
@@ -149,9 +149,9 @@ internal class PlanCreator
             // the result where walls meet.
             foreach (var w in internalWalls)
             {
-                var threshold = CustomSettingsPresenter.CustomSettings.HalfWallWidthInterior() + 1e-05 + 2;
+                var interiorThreshold = CustomSettingsPresenter.CustomSettings.HalfWallWidthInterior() + global::Utils.Common.tolerance + 2;
                 var dist = w.Distance(intPoint);
-                if (dist >= threshold)
+                if (dist >= interiorThreshold)
                     continue;
 
                 var cpPoint = w.CPPoint(intPoint);

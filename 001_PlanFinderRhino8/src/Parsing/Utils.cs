@@ -44,7 +44,7 @@ internal static class Utils
         // "PF_Closet_2D" yields true, while "PF_Closet" or "PF_My_Closet_2D" yields false.
         char underScore = '_';
         if (name == null) return false;
-        if (name.Contains(underScore) == false) return false;
+        if (!name.Contains(underScore)) return false;
         var splitted = name.Split(underScore);
 
         if (splitted.Length != 3) return false;

@@ -89,9 +89,9 @@ namespace PlanFinderRhino8.Shared
                 if (Yolo.Settings.Furniture.doors.Contains(furniturePoint.Item2) || CustomSettings.BakeFurniture)
                 {
                     int index = Block.FindBlockDefinitionIndex
-                        (doc, furniturePoint.Item2, furniturePoint.Item3, type, out bool result);
+                        (doc, furniturePoint.Item2, furniturePoint.Item3, type, out bool found);
 
-                    if (result == true)
+                    if (found)
                     {
                         var id = doc.Objects.AddInstanceObject(index, furniturePoint.Item4, furniturePoint.Item5);
                         yield return id;

@@ -113,7 +113,7 @@ public class Input
                            + InputUser.Boundary.CPDistance(curve.PointAtNormalizedLength(0.3))
                            + InputUser.Boundary.CPDistance(curve.PointAtNormalizedLength(0.7))
                            + InputUser.Boundary.CPDistance(curve.PointAtEnd);
-                    if (distance > 1e-5)
+                    if (distance > Common.tolerance)
                     {
                          // Walls that are not axis aligned are dropped with a message instead of
                          // failing the whole command.
@@ -290,14 +290,14 @@ public class Input
                }
                else if (inputFeedback.InputGeometryType == InputGeometryType.Lines)
                {
-                    var walls = FetchLinesBoundary(out bool ok1, true, "Select the parts of the apartment boundary on which the entrance door may lie", true);
-                    if (ok1) InputUser.EntranceCurves = walls;
+                    var walls = FetchLinesBoundary(out bool ok, true, "Select the parts of the apartment boundary on which the entrance door may lie", true);
+                    if (ok) InputUser.EntranceCurves = walls;
                }
           }
           else if (inputFeedback.InputEntityType == InputEntityType.Facade)
           {
-               var walls = FetchLinesBoundary(out bool ok2, true, "Select the part of the apartment boundary where a facade could be placed", false);
-               if (ok2) InputUser.Facades = walls;
+               var walls = FetchLinesBoundary(out bool ok, true, "Select the part of the apartment boundary where a facade could be placed", false);
+               if (ok) InputUser.Facades = walls;
           }
      }
 }
